@@ -1,0 +1,116 @@
+using System;
+using System.Management.Automation;
+using evteto.view.mfw;
+
+namespace evteto.view.powershell.cmdlets {
+[Cmdlet(VerbsCommon.Get, "User")]
+public class GetUser : ViewCmdlet {
+  private bool paramIncludeUser;
+  private bool setParamIncludeUser = false;
+  private bool paramIncludeGroup;
+  private bool setParamIncludeGroup = false;
+  private string paramName;
+  private bool setParamName = false;
+  private string paramDomain;
+  private bool setParamDomain = false;
+  private bool ErrorReported = false;
+
+  [Parameter(HelpMessage="Include user accounts in output. Defaults to $true.")]
+  public bool IncludeUser {
+    get {
+      return paramIncludeUser;
+    }
+    set {
+      paramIncludeUser = value;
+      setParamIncludeUser = true;
+    }
+  }
+
+  [Parameter(HelpMessage="Include user groups in output. Defaults to $true.")]
+  public bool IncludeGroup {
+    get {
+      return paramIncludeGroup;
+    }
+    set {
+      paramIncludeGroup = value;
+      setParamIncludeGroup = true;
+    }
+  }
+
+  [Parameter(HelpMessage="Search for a specific user or group name, allowing partial matches from the start of the name.")]
+  public string Name {
+    get {
+      return paramName;
+    }
+    set {
+      paramName = value;
+      setParamName = true;
+    }
+  }
+
+  [Parameter(HelpMessage="Search for users or groups in a specific domain.")]
+  public string Domain {
+    get {
+      return paramDomain;
+    }
+    set {
+      paramDomain = value;
+      setParamDomain = true;
+    }
+  }
+
+  private PropertyBag Response = new PropertyBag();
+
+  protected override void BeginProcessing() {
+    evteto.view.mfw.PropertyBag bag = new evteto.view.mfw.PropertyBag();
+    if (setParamIncludeUser) {
+      AddToBag(bag, "IncludeUser", paramIncludeUser);
+      setParamIncludeUser = false;
+    }
+    if (setParamIncludeGroup) {
+      AddToBag(bag, "IncludeGroup", paramIncludeGroup);
+      setParamIncludeGroup = false;
+    }
+    if (setParamName) {
+      AddToBag(bag, "Name", paramName);
+      setParamName = false;
+    }
+    if (setParamDomain) {
+      AddToBag(bag, "Domain", paramDomain);
+      setParamDomain = false;
+    }
+    ErrorReported = this.sendRequest("GetUser", bag, Response);
+    if (ErrorReported) {
+      return;
+    }
+  }
+
+  protected override void ProcessRecord() {
+    if (ErrorReported) {
+      return;
+    }
+    this.BatchErrorsAndWarnings(Response, "PowershellService::GetUser");
+    evteto.view.mfw.PropertyBag obj = Response.getBag("User");
+    bool nval = false;
+    for (int i = 0; i < obj.size(); i++) {
+      PSObject outObj = new PSObject(new User());
+      bool pecking = true;
+      if (obj.isBag(i)) {
+        outObj.Properties.Add(new PSNoteProperty("user", obj.getName(i)));
+        evteto.view.mfw.PropertyBag bag0 = obj.getBag(i);
+        pecking = PopulateFromBag(outObj, bag0);
+      } else {
+        outObj.Properties.Add(new PSNoteProperty(obj.getName(i), obj.get(i)));
+      }
+      if (pecking) {
+        WriteObject(new PSObject(outObj));
+      }
+      nval = true;
+    }
+    if (!nval) {
+      WriteError(new ErrorRecord(new Exception("No output object"), "No object", ErrorCategory.ObjectNotFound, this));
+      ErrorReported = true;
+    }
+  }
+}
+}
