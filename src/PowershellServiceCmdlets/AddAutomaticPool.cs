@@ -1,5 +1,3 @@
-using evteto.common.global;
-using evteto.common.logging;
 using System;
 using System.Collections.Generic;
 using System.Management.Automation;

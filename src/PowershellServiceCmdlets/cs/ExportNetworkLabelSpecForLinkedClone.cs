@@ -1,6 +1,5 @@
 using System;
 using System.Management.Automation;
-using evteto.view.binding;
 using evteto.view.mfw;
 
 namespace evteto.view.powershell.cmdlets {

@@ -3,7 +3,6 @@ using System.Management.Automation;
 using System.Security.Principal;
 using System.Security.AccessControl;
 using Microsoft.Win32;
-using evteto.view.services;
 using evteto.view.mfw;
 
 namespace evteto.view.powershell.cmdlets {

@@ -1,7 +1,6 @@
 using System;
 using System.Management.Automation;
 using evteto.view.mfw;
-using evteto.view.services.powershell;
 
 /// <summary>
 /// This file contains configuration class for update AutomaticLinkedClonePool cmdlet
