@@ -24,20 +24,66 @@ namespace evteto.view.mfw
             new[] { "GetEventReportList", "Report", "Report" },
         };
 
+        // One command's parameters and totals, kept under its __CMDLET-ID__.
+        private class Command
+        {
+            internal readonly PropertyBag Params = new PropertyBag();
+            internal readonly HashSet<string> Pools = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            internal readonly Dictionary<string, int> Totals = new Dictionary<string, int> {
+                { "EntitlementsAdded", 0 }, { "EntitlementsRemoved", 0 }, { "VmsToRecompose", 0 }, { "VmsUnchanged", 0 },
+            };
+        }
+
+        private static readonly Dictionary<string, Command> Commands = new Dictionary<string, Command>();
+
         internal static mfw.MsgSendResult Handle(string path, string hint, PropertyBag request, PropertyBag response)
         {
-            PropertyBag inventory;
             try {
-                inventory = Load(path);
+                PropertyBag inventory = Load(path);
+                if (Get(inventory, hint, request, response)) {
+                    return mfw.MsgSendResult.OK;
+                }
+                Command command = null;
+                string cmdletId = request.get("__CMDLET-ID__");
+                if (cmdletId != null) {
+                    if (!Commands.TryGetValue(cmdletId, out command)) {
+                        Commands[cmdletId] = command = new Command();
+                    }
+                    if (request.get("__CMDLET-END__") == "true") {
+                        Commands.Remove(cmdletId);
+                        foreach (KeyValuePair<string, int> total in command.Totals) {
+                            response.addInt(total.Key, total.Value);
+                        }
+                        return mfw.MsgSendResult.OK;
+                    }
+                    Merge(command.Params, request);
+                    request = command.Params;
+                }
+                string refusal;
+                if (!Change(inventory, hint, request, command, response, out refusal)) {
+                    response.errorText = "unknown request " + hint;
+                    return mfw.MsgSendResult.ErrFAILED;
+                }
+                if (refusal != null) {
+                    response.add("__NTError", refusal);
+                } else {
+                    Save(path, inventory);
+                }
+                return mfw.MsgSendResult.OK;
             } catch (Exception e) when (e is IOException || e is JsonException || e is UnauthorizedAccessException) {
-                response.errorText = "cannot read the inventory " + path + ": " + e.Message;
+                response.errorText = "cannot use the inventory " + path + ": " + e.Message;
                 return mfw.MsgSendResult.ErrFAILED;
             }
+        }
+
+        // Answers a Get request; false for any other hint.
+        private static bool Get(PropertyBag inventory, string hint, PropertyBag request, PropertyBag response)
+        {
 
             foreach (string[] reply in SectionReplies) {
                 if (reply[0] == hint) {
                     response.addBag(reply[2], Section(inventory, reply[1]));
-                    return mfw.MsgSendResult.OK;
+                    return true;
                 }
             }
 
@@ -69,10 +115,9 @@ namespace evteto.view.mfw
                 response.addBag("Report-Result", GetEventReport(Section(inventory, "Report"), request, response));
                 break;
             default:
-                response.errorText = "unknown request " + hint;
-                return mfw.MsgSendResult.ErrFAILED;
+                return false;
             }
-            return mfw.MsgSendResult.OK;
+            return true;
         }
 
         private static PropertyBag GetUser(PropertyBag users, PropertyBag request)
@@ -143,9 +188,221 @@ namespace evteto.view.mfw
             return result;
         }
 
+        // Carries out a request that changes the inventory, or gives the reason it is refused; false for an unknown hint.
+        private static bool Change(PropertyBag inventory, string hint, PropertyBag request, Command command, PropertyBag response, out string refusal)
+        {
+            refusal = null;
+            switch (hint) {
+            case "AddViewVC":
+                refusal = AddViewVC(Section(inventory, "Vc"), request);
+                break;
+            case "UpdateViewVC":
+                Merge(Find(inventory, "Vc", request.get("Vc_id") ?? request.get("ServerName") ?? request.get("Name"), "vCenter", out refusal), request);
+                break;
+            case "RemoveViewVC":
+                if (Find(inventory, "Vc", request.get("Vc_id") ?? request.get("Name"), "vCenter", out refusal) != null) {
+                    Section(inventory, "Vc").removeAll(request.get("Vc_id") ?? request.get("Name"));
+                }
+                break;
+            case "AddAutomaticPool":
+            case "AddAutomaticLinkedClonePool":
+            case "AddManualPool":
+            case "AddManualUnmanagedPool":
+            case "AddTerminalServerPool":
+                refusal = AddPool(inventory, hint.Substring(3), request, command);
+                break;
+            case "UpdateAutomaticPool":
+            case "UpdateAutomaticLinkedClonePool":
+            case "UpdateManualPool":
+            case "UpdateManualUnmanagedPool":
+            case "UpdateTerminalServerPool":
+                PropertyBag pool = Find(inventory, "Pool", request.get("Pool_id"), "pool", out refusal);
+                if (pool != null && pool.get("PoolType") != hint.Substring(6)) {
+                    refusal = "Pool '" + request.get("Pool_id") + "' is a " + pool.get("PoolType") + ", not a " + hint.Substring(6);
+                } else if (pool != null) {
+                    Merge(pool, request);
+                    Derive(inventory, pool);
+                }
+                break;
+            case "RemovePool":
+                refusal = RemovePool(inventory, request);
+                break;
+            case "ExportNetworkLabelSpecForFullClone":
+            case "ExportNetworkLabelSpecForLinkedClone":
+                refusal = ExportNetworkLabelSpec(inventory, request, response);
+                break;
+            default:
+                return false;
+            }
+            return true;
+        }
+
+        private static string AddViewVC(PropertyBag vcs, PropertyBag request)
+        {
+            string name = request.get("ServerName") ?? request.get("Name");
+            if (name == null) {
+                return "One of ServerName or Name must be provided";
+            }
+            if (vcs.getBag(name) != null) {
+                return "vCenter '" + name + "' already exists";
+            }
+            PropertyBag vc = new PropertyBag();
+            vc.add("Vc_id", name);
+            Merge(vc, request);
+            vc.set("ServerName", name);
+            vcs.addBag(name, vc);
+            return null;
+        }
+
+        private static string AddPool(PropertyBag inventory, string kind, PropertyBag request, Command command)
+        {
+            string id = request.get("Pool_id");
+            if (id == null) {
+                return "Pool_id must be provided";
+            }
+            PropertyBag pool = Section(inventory, "Pool").getBag(id);
+            if (pool != null && (command == null || !command.Pools.Contains(id))) {
+                return "Pool '" + id + "' already exists";
+            }
+            string refusal;
+            if (request.get("Vc_id") != null && Find(inventory, "Vc", request.get("Vc_id"), "vCenter", out refusal) == null) {
+                return refusal;
+            }
+            string file = request.get("NetworkLabelConfigFile");
+            if (file != null && !File.Exists(file)) {
+                return "Network label configuration file '" + file + "' not found";
+            }
+            bool vms = kind == "ManualPool";
+            string machineSection = vms ? "Vm" : kind == "ManualUnmanagedPool" ? "Pm" : kind == "TerminalServerPool" ? "TerminalServer" : null;
+            List<PropertyBag> machines = new List<PropertyBag>();
+            if (machineSection != null) {
+                string ids = request.get(vms ? "Id" : "Pm_id") + ";" + request.get(vms ? "Vm_id_list" : "Pm_id_list");
+                foreach (string machineId in ids.Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)) {
+                    machines.Add(Find(inventory, machineSection, machineId, vms ? "VM" : "machine", out refusal));
+                    if (refusal != null) {
+                        return refusal;
+                    }
+                }
+            }
+            if (pool == null) {
+                pool = new PropertyBag();
+                Section(inventory, "Pool").addBag(id, pool);
+            }
+            Merge(pool, request);
+            pool.set("PoolType", kind);
+            Derive(inventory, pool);
+            foreach (PropertyBag machine in machines) {
+                machine.set("Pool_id", id);
+                if (vms) {
+                    machine.set("IsInPool", "true");
+                }
+            }
+            command?.Pools.Add(id);
+            return null;
+        }
+
+        // The pool's fields that follow from its settings.
+        private static void Derive(PropertyBag inventory, PropertyBag pool)
+        {
+            pool.set("Enabled", pool.get("Disabled") == "true" ? "false" : "true");
+            if (pool.get("DefaultProtocol") != null) {
+                pool.set("Protocol", pool.get("DefaultProtocol"));
+            }
+            PropertyBag vc = pool.get("Vc_id") == null ? null : Section(inventory, "Vc").getBag(pool.get("Vc_id"));
+            if (vc != null) {
+                pool.set("VcServerName", vc.get("ServerName"));
+            }
+        }
+
+        private static string RemovePool(PropertyBag inventory, PropertyBag request)
+        {
+            string id = request.get("Pool_id");
+            string refusal;
+            if (Find(inventory, "Pool", id, "pool", out refusal) == null) {
+                return refusal;
+            }
+            Section(inventory, "Pool").removeAll(id);
+            PropertyBag vms = Section(inventory, "Vm");
+            foreach (string vmId in Where(vms, "Pool_id", id)) {
+                if (request.get("DeleteFromDisk") == "true") {
+                    vms.removeAll(vmId);
+                } else {
+                    vms.getBag(vmId).removeAll("Pool_id");
+                    vms.getBag(vmId).set("IsInPool", "false");
+                }
+            }
+            if (request.get("TerminateSession") == "true") {
+                foreach (string sessionId in Where(Section(inventory, "Session"), "Pool_id", id)) {
+                    Section(inventory, "Session").removeAll(sessionId);
+                }
+            }
+            return null;
+        }
+
+        // Writes one line per network label of the cluster: the label and the most VMs it may take.
+        private static string ExportNetworkLabelSpec(PropertyBag inventory, PropertyBag request, PropertyBag response)
+        {
+            string file = request.get("NetworkLabelConfigFile");
+            string refusal;
+            if (file == null) {
+                return "NetworkLabelConfigFile must be provided";
+            }
+            if (Find(inventory, "Vc", request.get("Vc_id"), "vCenter", out refusal) == null) {
+                return refusal;
+            }
+            List<string> labels = Where(Section(inventory, "NetworkLabel"), "ClusterPath", request.get("ClusterPath"));
+            if (labels.Count == 0) {
+                string none = "No network label found on cluster '" + request.get("ClusterPath") + "'";
+                if (request.get("FailIfNoNetworkFound") == "true") {
+                    return none;
+                }
+                response.add("__Warn", none);
+            }
+            File.WriteAllLines(file, labels.ConvertAll(label => label + "=" + request.get("MaxVMsPerNetworkLabel")));
+            return null;
+        }
+
+        // Puts the request's values into the entry, leaving out the password and the command's own keys.
+        private static void Merge(PropertyBag entry, PropertyBag request)
+        {
+            if (entry == null) {
+                return;
+            }
+            for (int i = 0; i < request.size(); i++) {
+                string name = request.getName(i);
+                if (!request.isBag(i) && name != "Password" && !name.StartsWith("__")) {
+                    entry.set(name, request.get(i));
+                }
+            }
+        }
+
+        private static PropertyBag Find(PropertyBag inventory, string section, string id, string kind, out string refusal)
+        {
+            PropertyBag entry = id == null ? null : Section(inventory, section).getBag(id);
+            refusal = entry == null ? "Unknown " + kind + " '" + id + "'" : null;
+            return entry;
+        }
+
+        // The names of the section's entries whose field has the value.
+        private static List<string> Where(PropertyBag section, string field, string value)
+        {
+            List<string> names = new List<string>();
+            for (int i = 0; i < section.size(); i++) {
+                if (section.isBag(i) && string.Equals(section.getBag(i).get(field), value, StringComparison.OrdinalIgnoreCase)) {
+                    names.Add(section.getName(i));
+                }
+            }
+            return names;
+        }
+
         private static PropertyBag Section(PropertyBag inventory, string name)
         {
-            return inventory.getBag(name) ?? new PropertyBag();
+            PropertyBag section = inventory.getBag(name);
+            if (section == null) {
+                section = new PropertyBag();
+                inventory.addBag(name, section);
+            }
+            return section;
         }
 
         private static PropertyBag Copy(PropertyBag bag)
@@ -166,6 +423,28 @@ namespace evteto.view.mfw
             using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(path))) {
                 return FromJson(doc.RootElement);
             }
+        }
+
+        private static void Save(string path, PropertyBag inventory)
+        {
+            using (FileStream stream = File.Create(path))
+            using (Utf8JsonWriter writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Indented = true })) {
+                ToJson(writer, inventory);
+            }
+        }
+
+        private static void ToJson(Utf8JsonWriter writer, PropertyBag bag)
+        {
+            writer.WriteStartObject();
+            for (int i = 0; i < bag.size(); i++) {
+                writer.WritePropertyName(bag.getName(i));
+                if (bag.isBag(i)) {
+                    ToJson(writer, bag.getBag(i));
+                } else {
+                    writer.WriteStringValue(bag.get(i));
+                }
+            }
+            writer.WriteEndObject();
         }
 
         private static PropertyBag FromJson(JsonElement obj)
