@@ -231,10 +231,116 @@ namespace evteto.view.mfw
             case "ExportNetworkLabelSpecForLinkedClone":
                 refusal = ExportNetworkLabelSpec(inventory, request, response);
                 break;
+            case "AddPoolEntitlement":
+            case "RemovePoolEntitlement":
+                refusal = Entitle(inventory, hint == "AddPoolEntitlement", request, command);
+                break;
+            case "UpdateUserOwnership":
+            case "RemoveUserOwnership":
+            case "SendVMReset":
+            case "SendLinkedCloneRefresh":
+            case "SendLinkedCloneRecompose":
+            case "SendLinkedCloneRebalance":
+                PropertyBag vm = Find(inventory, "Vm", request.get("Machine_id") ?? request.get("Id"), "VM", out refusal);
+                if (vm != null) {
+                    refusal = ChangeVM(vm, hint, request, command);
+                }
+                break;
+            case "SendSessionDisconnect":
+                Find(inventory, "Session", request.get("Session_id"), "session", out refusal)?.set("State", "Disconnected");
+                break;
+            case "SendSessionLogoff":
+                if (Find(inventory, "Session", request.get("Session_id"), "session", out refusal) != null) {
+                    Section(inventory, "Session").removeAll(request.get("Session_id"));
+                }
+                break;
+            case "UpdateConnectionBroker":
+                Merge(Find(inventory, "Broker", request.get("Broker_id"), "broker", out refusal), request);
+                break;
+            case "UpdateGlobalSetting":
+                Merge(Section(inventory, "GlobalSetting"), request);
+                break;
+            case "SetLicense":
+                refusal = "The license key is not valid.";
+                break;
             default:
                 return false;
             }
             return true;
+        }
+
+        private static string Entitle(PropertyBag inventory, bool add, PropertyBag request, Command command)
+        {
+            string pool = request.get("Pool_id");
+            string sid = request.get("Sid");
+            string refusal;
+            if (Find(inventory, "Pool", pool, "pool", out refusal) == null) {
+                return refusal;
+            }
+            if (sid == null) {
+                return "Sid must be provided";
+            }
+            PropertyBag entitlements = Section(inventory, "Entitlement");
+            string name = pool + "/" + sid;
+            if (add && entitlements.getBag(name) == null) {
+                PropertyBag entitlement = new PropertyBag();
+                entitlement.add("Pool_id", pool);
+                entitlement.add("Sid", sid);
+                entitlements.addBag(name, entitlement);
+                Count(command, "EntitlementsAdded");
+            } else if (!add) {
+                if (entitlements.getBag(name) == null) {
+                    return "'" + sid + "' is not entitled to pool '" + pool + "'";
+                }
+                if (Where(entitlements, "Pool_id", pool).Count == 1 && request.get("ForceRemove") != "true") {
+                    return "Removing the last entitlement of pool '" + pool + "' needs ForceRemove";
+                }
+                entitlements.removeAll(name);
+                Count(command, "EntitlementsRemoved");
+            }
+            return null;
+        }
+
+        private static string ChangeVM(PropertyBag vm, string hint, PropertyBag request, Command command)
+        {
+            string name = "VM '" + vm.get("Machine_id") + "'";
+            switch (hint) {
+            case "UpdateUserOwnership":
+                if (vm.get("Pool_id") == null) {
+                    return name + " is in no pool";
+                }
+                if (request.get("Sid") == null) {
+                    return "Sid must be provided";
+                }
+                vm.set("UserSid", request.get("Sid"));
+                break;
+            case "RemoveUserOwnership":
+                vm.removeAll("UserSid");
+                break;
+            case "SendVMReset":
+                break;
+            default:
+                if (vm.get("IsLinkedClone") != "true") {
+                    Count(command, "VmsUnchanged");
+                    return name + " is not a linked clone";
+                }
+                Count(command, "VmsToRecompose");
+                vm.set("ComposerTask", hint == "SendLinkedCloneRefresh" ? "refresh" : hint == "SendLinkedCloneRecompose" ? "resync" : "rebalance");
+                foreach (string path in hint == "SendLinkedCloneRecompose" ? new[] { "ParentVmPath", "ParentSnapshotPath" } : new string[0]) {
+                    if (request.get(path) != null) {
+                        vm.set(path, request.get(path));
+                    }
+                }
+                break;
+            }
+            return null;
+        }
+
+        private static void Count(Command command, string total)
+        {
+            if (command != null) {
+                command.Totals[total]++;
+            }
         }
 
         private static string AddViewVC(PropertyBag vcs, PropertyBag request)

@@ -40,6 +40,14 @@ namespace evteto.view.powershell.tests
             }
         }
 
+        // A request that the cmdlet or the server refuses shows its error and leaves the inventory as it was.
+        protected void AssertRefused(string script, string error)
+        {
+            Run(script);
+            Assert.Equal(new[] { error }, Errors);
+            Assert.Equal(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "inventory.json")), File.ReadAllText(InventoryPath));
+        }
+
         // The values of one property of each output object, joined by commas.
         protected string Values(string script, string property)
         {

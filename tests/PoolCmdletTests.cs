@@ -116,9 +116,7 @@ namespace evteto.view.powershell.tests
         [InlineData("Update-AutomaticPool -Pool_id sales -Description x", "Pool 'sales' is a ManualPool, not a AutomaticPool")]
         public void RefusedRequestsChangeNothing(string script, string error)
         {
-            Run(script);
-            Assert.Equal(new[] { error }, Errors);
-            Assert.Equal(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "inventory.json")), File.ReadAllText(InventoryPath));
+            AssertRefused(script, error);
             Assert.False(File.Exists("x.spec"));
         }
     }
