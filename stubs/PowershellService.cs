@@ -79,7 +79,6 @@ namespace evteto.view.mfw
         // Answers a Get request; false for any other hint.
         private static bool Get(PropertyBag inventory, string hint, PropertyBag request, PropertyBag response)
         {
-
             foreach (string[] reply in SectionReplies) {
                 if (reply[0] == hint) {
                     response.addBag(reply[2], Section(inventory, reply[1]));
@@ -178,8 +177,8 @@ namespace evteto.view.mfw
             string end = request.get("EndDate");
             for (int i = 0; i < events.size(); i++) {
                 PropertyBag ev = events.getBag(i);
-                string time = ev == null ? null : ev.get("Time") ?? "";
-                if (ev == null || (start != null && string.CompareOrdinal(time, start) < 0) ||
+                string time = ev == null ? null : ev.get("Time");
+                if (time == null || (start != null && string.CompareOrdinal(time, start) < 0) ||
                     (end != null && string.CompareOrdinal(time, end) > 0)) {
                     continue;
                 }

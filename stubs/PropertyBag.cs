@@ -38,9 +38,7 @@ namespace evteto.view.mfw
         public void addBool(string name, bool value) { add(name, value ? "true" : "false"); }
         public void addBag(string name, PropertyBag value) { entries.Add(new KeyValuePair<string, object>(name, value)); }
 
-        public void set(string name, string value) { Put(name, value); }
-
-        internal void Put(string name, object value)
+        public void set(string name, string value)
         {
             int i = entries.FindIndex(e => Same(e.Key, name));
             if (i < 0) {
