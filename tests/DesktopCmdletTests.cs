@@ -25,8 +25,8 @@ namespace evteto.view.powershell.tests
         [Fact]
         public void UpdateUserOwnershipAssignsTheDesktop()
         {
-            Run("Get-DesktopVM -Name sales-01 | Update-UserOwnership -Sid S-1-5-21-100-1001");
-            Assert.Equal("S-1-5-21-100-1001", Values("Get-DesktopVM -Name sales-01", "UserSid"));
+            Run("Get-DesktopVM -Name dev-0* | Update-UserOwnership -Sid S-1-5-21-100-1001");
+            Assert.Equal("S-1-5-21-100-1001,S-1-5-21-100-1001", Values("Get-DesktopVM -Name dev-0*", "UserSid"));
         }
 
         [Fact]
@@ -85,6 +85,8 @@ namespace evteto.view.powershell.tests
             Run("Update-ConnectionBroker -Broker_id cs1 -ExternalUrl https://new.example.com -DirectConnect $true");
             Assert.Equal("https://new.example.com,https://dmz.example.com", Values("Get-ConnectionBroker", "ExternalUrl"));
             Assert.Equal("true,true", Values("Get-ConnectionBroker", "DirectConnect"));
+            Run("Get-ConnectionBroker | Update-ConnectionBroker -ExternalUrl https://all.example.com");
+            Assert.Equal("https://all.example.com,https://all.example.com", Values("Get-ConnectionBroker", "ExternalUrl"));
         }
 
         [Fact]

@@ -47,6 +47,24 @@ namespace evteto.view.powershell.tests
             Assert.Empty(Errors);
         }
 
+        [Theory]
+        [InlineData("Get-ViewVC", "Name", "vc2*", "vc", "vc2.example.com")]
+        [InlineData("Get-ComposerDomain", "Vc_id", "vc2*", "Domain", "lab.example.com")]
+        [InlineData("Get-Pool", "Pool_id", "dev", "pool", "dev")]
+        [InlineData("Get-PoolEntitlement", "Pool_id", "dev", "Sid", "S-1-5-21-100-2001")]
+        [InlineData("Get-ConnectionBroker", "Broker_id", "ss1", "broker", "ss1")]
+        [InlineData("Get-DesktopVM", "Name", "dev-01", "Name", "dev-01")]
+        [InlineData("Get-RemoteSession", "Protocol", "rdp", "session", "session-2")]
+        [InlineData("Get-DesktopPhysicalMachine", "OS", "Win*", "pm", "pm-1")]
+        [InlineData("Get-TerminalServer", "OS", "*2003", "pm", "ts-2")]
+        [InlineData("Get-ProfileDisk", "Status", "unattached", "disk", "disk-bob")]
+        [InlineData("Get-Monitor", "Monitor", "virtual*", "fullName", "vc1-monitor")]
+        public void GetGoesOnAfterAPipedFilterMatchesNothing(string get, string parameter, string value, string property, string expected)
+        {
+            Assert.Equal(expected, Values("[pscustomobject]@{ " + parameter + " = 'nomatch' }, [pscustomobject]@{ " + parameter + " = '" + value + "' } | " + get, property));
+            Assert.Equal(new[] { "No output object matching the " + parameter + " parameter" }, Errors);
+        }
+
         [Fact]
         public void GetGlobalSettingAndGetLicenseShowTheirValues()
         {

@@ -13,6 +13,8 @@ namespace evteto.view.powershell.tests
             Run("Add-ViewVC -ServerName vc3.example.com -Username admin; Add-ViewVC -Name vc4.example.com");
             Assert.Empty(Errors);
             Assert.Equal("vc1.example.com,vc2.example.com,vc3.example.com,vc4.example.com", Values("Get-ViewVC", "ServerName"));
+            Run("'vc5.example.com', 'vc6.example.com' | ForEach-Object { [pscustomobject]@{ Name = $_ } } | Add-ViewVC -Username admin");
+            Assert.Equal("admin,admin", Values("Get-ViewVC -Name vc5*,vc6*", "Username"));
         }
 
         [Fact]
@@ -20,6 +22,8 @@ namespace evteto.view.powershell.tests
         {
             Run("Update-ViewVC -Vc_id vc2.example.com -DisplayName 'Spare vCenter'");
             Assert.Equal("Main vCenter,Spare vCenter", Values("Get-ViewVC", "DisplayName"));
+            Run("Get-ViewVC | Update-ViewVC -Description shared");
+            Assert.Equal("shared,shared", Values("Get-ViewVC", "Description"));
         }
 
         [Fact]
@@ -54,8 +58,8 @@ namespace evteto.view.powershell.tests
         }
 
         [Theory]
-        [InlineData("Add-AutomaticPool -Pool_id a1; Update-AutomaticPool -Pool_id a1 -Description new", "AutomaticPool", "new")]
-        [InlineData("Update-AutomaticLinkedClonePool -Pool_id dev -Description new", "AutomaticLinkedClonePool", "new")]
+        [InlineData("Add-AutomaticPool -Pool_id a1; Add-AutomaticPool -Pool_id a2; Get-Pool -PoolType AutomaticPool | Update-AutomaticPool -Description new", "AutomaticPool", "new,new")]
+        [InlineData("Add-AutomaticLinkedClonePool -Pool_id l2; Get-Pool -PoolType AutomaticLinkedClonePool | Update-AutomaticLinkedClonePool -Description new", "AutomaticLinkedClonePool", "new,new")]
         [InlineData("Add-ManualPool -Pool_id m2; Get-Pool -PoolType ManualPool | Update-ManualPool -Description new", "ManualPool", "new,new")]
         [InlineData("Add-ManualUnmanagedPool -Pool_id u1; Add-ManualUnmanagedPool -Pool_id u2; Get-Pool -PoolType ManualUnmanagedPool | Update-ManualUnmanagedPool -Description new", "ManualUnmanagedPool", "new,new")]
         [InlineData("Add-TerminalServerPool -Pool_id t2; Get-Pool -PoolType TerminalServerPool | Update-TerminalServerPool -Description new", "TerminalServerPool", "new,new")]
@@ -83,7 +87,7 @@ namespace evteto.view.powershell.tests
         public void ExportedSpecIsTakenByANewPool(string export, string add)
         {
             string spec = InventoryPath + ".spec";
-            Run(export + " -Vc_id vc1.example.com -ClusterPath /dc/host/cluster1 -MaxVMsPerNetworkLabel 10 -NetworkLabelConfigFile " + spec +
+            Run("Get-ViewVC | " + export + " -ClusterPath /dc/host/cluster1 -MaxVMsPerNetworkLabel 10 -NetworkLabelConfigFile " + spec +
                 "; " + add + " -Pool_id p -Vc_id vc1.example.com -NetworkLabelConfigFile " + spec);
             Assert.Empty(Errors);
             Assert.Equal(new[] { "VM Network=10", "Dev Network=10" }, File.ReadAllLines(spec));

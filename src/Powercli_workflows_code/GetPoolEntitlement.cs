@@ -103,7 +103,6 @@ public class GetPoolEntitlement : ViewCmdlet {
         errStr = "No output object";
       }
       WriteError(new ErrorRecord(new Exception(errStr), "No object", ErrorCategory.ObjectNotFound, this));
-      ErrorReported = true;
     }
   }
 }

@@ -385,7 +385,6 @@ public class UpdateAutomaticPool : ViewCmdlet {
     }
     if (setParamDescription) {
       AddToBag(bag, "Description", paramDescription);
-      setParamDescription = false;
     }
     if (paramDisplayName != null  &&  paramDisplayName.Length > 256) {
       WriteError(new ErrorRecord(new Exception("Parameter 'DisplayName' exceeds the specified maximum length."), "Invalid argument", ErrorCategory.InvalidArgument, this));
@@ -394,31 +393,24 @@ public class UpdateAutomaticPool : ViewCmdlet {
     }
     if (setParamDisplayName) {
       AddToBag(bag, "DisplayName", paramDisplayName);
-      setParamDisplayName = false;
     }
     if (setParamDisabled) {
       AddToBag(bag, "Disabled", paramDisabled);
-      setParamDisabled = false;
     }
     if (setParamResourcePoolPath) {
       AddToBag(bag, "ResourcePoolPath", paramResourcePoolPath);
-      setParamResourcePoolPath = false;
     }
     if (setParamTemplatePath) {
       AddToBag(bag, "TemplatePath", paramTemplatePath);
-      setParamTemplatePath = false;
     }
     if (setParamDataStorePaths) {
       AddToBag(bag, "DataStorePaths", paramDataStorePaths);
-      setParamDataStorePaths = false;
     }
     if (setParamCustomizationSpecName) {
       AddToBag(bag, "CustomizationSpecName", paramCustomizationSpecName);
-      setParamCustomizationSpecName = false;
     }
     if (setParamMinimumCount) {
       AddToBag(bag, "MinimumCount", paramMinimumCount);
-      setParamMinimumCount = false;
     }
     try {
       Convert.ToInt32(bag.get("MinimumCount"));
@@ -435,7 +427,6 @@ public class UpdateAutomaticPool : ViewCmdlet {
     }
     if (setParamMaximumCount) {
       AddToBag(bag, "MaximumCount", paramMaximumCount);
-      setParamMaximumCount = false;
     }
     try {
       Convert.ToInt32(bag.get("MaximumCount"));
@@ -452,7 +443,6 @@ public class UpdateAutomaticPool : ViewCmdlet {
     }
     if (setParamHeadroomCount) {
       AddToBag(bag, "HeadroomCount", paramHeadroomCount);
-      setParamHeadroomCount = false;
     }
     try {
       Convert.ToInt32(bag.get("HeadroomCount"));
@@ -469,67 +459,51 @@ public class UpdateAutomaticPool : ViewCmdlet {
     }
     if (setParamDeletePolicy) {
       AddToBag(bag, "DeletePolicy", paramDeletePolicy);
-      setParamDeletePolicy = false;
     }
     if (setParamDnsSuffix) {
       AddToBag(bag, "DnsSuffix", paramDnsSuffix);
-      setParamDnsSuffix = false;
     }
     if (setParamNamePrefix) {
       AddToBag(bag, "NamePrefix", paramNamePrefix);
-      setParamNamePrefix = false;
     }
     if (setParamPowerPolicy) {
       AddToBag(bag, "PowerPolicy", paramPowerPolicy);
-      setParamPowerPolicy = false;
     }
     if (setParamIsProvisioningEnabled) {
       AddToBag(bag, "IsProvisioningEnabled", paramIsProvisioningEnabled);
-      setParamIsProvisioningEnabled = false;
     }
     if (setParamSuspendProvisioningOnError) {
       AddToBag(bag, "SuspendProvisioningOnError", paramSuspendProvisioningOnError);
-      setParamSuspendProvisioningOnError = false;
     }
     if (setParamStartClone) {
       AddToBag(bag, "StartClone", paramStartClone);
-      setParamStartClone = false;
     }
     if (setParamIsUserResetAllowed) {
       AddToBag(bag, "IsUserResetAllowed", paramIsUserResetAllowed);
-      setParamIsUserResetAllowed = false;
     }
     if (setParamAutoLogoffTime) {
       AddToBag(bag, "AutoLogoffTime", paramAutoLogoffTime);
-      setParamAutoLogoffTime = false;
     }
     if (setParamAllowMultipleSessions) {
       AddToBag(bag, "AllowMultipleSessions", paramAllowMultipleSessions);
-      setParamAllowMultipleSessions = false;
     }
     if (setParamFolderId) {
       AddToBag(bag, "FolderId", paramFolderId);
-      setParamFolderId = false;
     }
     if (setParamDefaultProtocol) {
       AddToBag(bag, "DefaultProtocol", paramDefaultProtocol);
-      setParamDefaultProtocol = false;
     }
     if (setParamAllowProtocolOverride) {
       AddToBag(bag, "AllowProtocolOverride", paramAllowProtocolOverride);
-      setParamAllowProtocolOverride = false;
     }
     if (setParamFlashQuality) {
       AddToBag(bag, "FlashQuality", paramFlashQuality);
-      setParamFlashQuality = false;
     }
     if (setParamFlashThrottling) {
       AddToBag(bag, "FlashThrottling", paramFlashThrottling);
-      setParamFlashThrottling = false;
     }
     if (setParamNetworkLabelConfigFile) {
       AddToBag(bag, "NetworkLabelConfigFile", paramNetworkLabelConfigFile);
-      setParamNetworkLabelConfigFile = false;
     }
     ErrorReported = this.sendRequest("UpdateAutomaticPool", bag, Response);
     if (ErrorReported) {

@@ -92,15 +92,12 @@ namespace evteto.view.powershell.cmdlets {
 			}
 			if(setParamClusterPath) {
 				AddToBag(bag, "ClusterPath", paramClusterPath);
-				setParamClusterPath = false;
 			}
 			if(setParamTemplatePath) {
 				AddToBag(bag, "TemplatePath", paramTemplatePath);
-				setParamTemplatePath = false;
 			}
 			if(setParamMaxVMsPerNetworkLabel) {
 				AddToBag(bag, "MaxVMsPerNetworkLabel", paramMaxVMsPerNetworkLabel);
-				setParamMaxVMsPerNetworkLabel = false;
 			}
 			try {
 				Convert.ToInt32(bag.get("MaxVMsPerNetworkLabel"));
@@ -115,11 +112,9 @@ namespace evteto.view.powershell.cmdlets {
 			}
 			if(setParamFailIfNoNetworkFound) {
 				AddToBag(bag, "FailIfNoNetworkFound", paramFailIfNoNetworkFound);
-				setParamFailIfNoNetworkFound = false;
 			}
 			if(setParamNetworkLabelConfigFile) {
 				AddToBag(bag, "NetworkLabelConfigFile", paramNetworkLabelConfigFile);
-				setParamNetworkLabelConfigFile = false;
 			}
 			ErrorReported = sendRequest("ExportNetworkLabelSpecForFullClone", bag, Response);
 			if(ErrorReported)

@@ -104,19 +104,15 @@ namespace evteto.view.powershell.cmdlets {
 			}
 			if(setParamClusterPath) {
 				AddToBag(bag, "ClusterPath", paramClusterPath);
-				setParamClusterPath = false;
 			}
 			if(setParamParentVmPath) {
 				AddToBag(bag, "ParentVmPath", paramParentVmPath);
-				setParamParentVmPath = false;
 			}
 			if(setParamParentSnapshotPath) {
 				AddToBag(bag, "ParentSnapshotPath", paramParentSnapshotPath);
-				setParamParentSnapshotPath = false;
 			}
 			if(setParamMaxVMsPerNetworkLabel) {
 				AddToBag(bag, "MaxVMsPerNetworkLabel", paramMaxVMsPerNetworkLabel);
-				setParamMaxVMsPerNetworkLabel = false;
 			}
 			try {
 				Convert.ToInt32(bag.get("MaxVMsPerNetworkLabel"));
@@ -131,11 +127,9 @@ namespace evteto.view.powershell.cmdlets {
 			}
 			if(setParamFailIfNoNetworkFound) {
 				AddToBag(bag, "FailIfNoNetworkFound", paramFailIfNoNetworkFound);
-				setParamFailIfNoNetworkFound = false;
 			}
 			if(setParamNetworkLabelConfigFile) {
 				AddToBag(bag, "NetworkLabelConfigFile", paramNetworkLabelConfigFile);
-				setParamNetworkLabelConfigFile = false;
 			}
 			ErrorReported = sendRequest("ExportNetworkLabelSpecForLinkedClone", bag, Response);
 			if(ErrorReported)

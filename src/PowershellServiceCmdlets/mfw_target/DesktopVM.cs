@@ -365,7 +365,6 @@ namespace evteto.view.powershell.cmdlets
 					errMsg = "No output object";
 				}
 				base.WriteError(new ErrorRecord(new System.Exception(errMsg), "No object", ErrorCategory.ObjectNotFound, this));
-				ErrorReported = true;
 			}
 		}
 	}

@@ -313,97 +313,78 @@ namespace evteto.view.powershell.cmdlets
 
 			if (setParamDirectConnect) {
 				AddToBag(requestBag, "DirectConnect", paramDirectConnect);
-				setParamDirectConnect = false;
 			}
 
 			if (setParamDirectPCoIP) {
 				AddToBag(requestBag, "DirectPCoIP", paramDirectPCoIP);
-				setParamDirectPCoIP = false;
 			}
 
 			if (setParamClearNodeSecret) {
 				AddToBag(requestBag, "ClearNodeSecret", paramClearNodeSecret);
-				setParamClearNodeSecret = false;
 			}
 
 			if (setParamExternalUrl) {
 				AddToBag(requestBag, "ExternalUrl", paramExternalUrl);
-				setParamExternalUrl = false;
 			}
 
 			if (setParamExternalPCoIPUrl) {
 				AddToBag(requestBag, "ExternalPCoIPUrl", paramExternalPCoIPUrl);
-				setParamExternalPCoIPUrl = false;
 			}
 
 			if (setParamLdapBackupFolder) {
 				AddToBag(requestBag, "LdapBackupFolder", paramLdapBackupFolder);
-				setParamLdapBackupFolder = false;
 			}
 
 			if (setParamLdapBackupFrequency) {
 				AddToBag(requestBag, "LdapBackupFrequency", paramLdapBackupFrequency);
-				setParamLdapBackupFrequency = false;
 			}
 
 			if (setParamLdapBackupMaxNumber) {
 				AddToBag(requestBag, "LdapBackupMaxNumber", paramLdapBackupMaxNumber);
-				setParamLdapBackupMaxNumber = false;
 			}
 
 			if (setParamLogoffWhenRemoveSmartCard) {
 				AddToBag(requestBag, "LogoffWhenRemoveSmartCard", paramLogoffWhenRemoveSmartCard);
-				setParamLogoffWhenRemoveSmartCard = false;
 			}
 
 			if (setParamDirectConnectForLocal) {
 				AddToBag(requestBag, "DirectConnectForLocal", paramDirectConnectForLocal);
-				setParamDirectConnectForLocal = false;
 			}
 
 			if (setParamUseCompressionForLocal) {
 				AddToBag(requestBag, "UseCompressionForLocal", paramUseCompressionForLocal);
-				setParamUseCompressionForLocal = false;
 			}
 
 			if (setParamUseDedupForLocal) {
 				AddToBag(requestBag, "UseDedupForLocal", paramUseDedupForLocal);
-				setParamUseDedupForLocal = false;
 			}
 
 			if (setParamUseSslForLocal) {
 				AddToBag(requestBag, "UseSslForLocal", paramUseSslForLocal);
-				setParamUseSslForLocal = false;
 			}
 
 			if (setParamUseSslForLocalProvisioning) {
 				AddToBag(requestBag, "UseSslForLocalProvisioning", paramUseSslForLocalProvisioning);
-				setParamUseSslForLocalProvisioning = false;
 			}
 
 			if (setParamNameMapping) {
 				AddToBag(requestBag, "NameMapping", paramNameMapping);
-				setParamNameMapping = false;
 			}
 
 			if (setParamSecureIdEnabled) {
 				AddToBag(requestBag, "SecureIdEnabled", paramSecureIdEnabled);
-				setParamSecureIdEnabled = false;
 			}
 
 			if (setParamSmartCardSetting) {
 				AddToBag(requestBag, "SmartCardSetting", paramSmartCardSetting);
-				setParamSmartCardSetting = false;
 			}
 
 			if (setParamTags) {
 				AddToBag(requestBag, "Tags", paramTags);
-				setParamTags = false;
 			}
 
 			if (setParamPcoipBandwidthLimit) {
 				AddToBag(requestBag, "PcoipBandwidthLimit", paramPcoipBandwidthLimit);
-				setParamPcoipBandwidthLimit = false;
 			}
 			try {
 				System.Convert.ToInt32(requestBag.get("PcoipBandwidthLimit"));

@@ -326,7 +326,6 @@ namespace evteto.view.powershell.cmdlets {
                msg = "No output object";
             }
             WriteError(new ErrorRecord(new Exception(msg), "No object", ErrorCategory.ObjectNotFound, this));
-            ErrorReported = true;
          }
       }
 

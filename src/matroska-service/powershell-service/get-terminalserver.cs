@@ -294,7 +294,6 @@ public class GetTerminalServer : ViewCmdlet {
    else
           msg = "No output object";
       WriteError(new ErrorRecord(new Exception(msg), "No object", ErrorCategory.ObjectNotFound, this));
-   ErrorReported = true;
        }
       return;
    }

@@ -177,7 +177,6 @@ namespace evteto.view.powershell.cmdlets {
          PropertyBag PSBoundParametersBag = new PropertyBag();
          if (setParamServerName) {
             AddToBag(PSBoundParametersBag, "ServerName", paramServerName);
-            setParamServerName = false;
          }
          if (setParamName) {
             AddToBag(PSBoundParametersBag, "Name", paramName);
@@ -185,7 +184,6 @@ namespace evteto.view.powershell.cmdlets {
          }
          if (setParamUseSsl) {
             AddToBag(PSBoundParametersBag, "UseSsl", paramUseSsl);
-            setParamUseSsl = false;
          }
          if (setParamPort) {
             AddToBag(PSBoundParametersBag, "Port", paramPort);
@@ -204,7 +202,6 @@ namespace evteto.view.powershell.cmdlets {
          }
          if (setParamUsername) {
             AddToBag(PSBoundParametersBag, "Username", paramUsername);
-            setParamUsername = false;
          }
          if (setParamUser) {
             AddToBag(PSBoundParametersBag, "User", paramUser);
@@ -212,7 +209,6 @@ namespace evteto.view.powershell.cmdlets {
          }
          if (setParamPassword) {
             AddToBag(PSBoundParametersBag, "Password", paramPassword);
-            setParamPassword = false;
          }
          if (paramDescription != null && paramDescription.Length > (Int32)1024) {
             WriteError(new ErrorRecord(new Exception("Parameter 'Description' exceeds the specified maximum length."), "Invalid argument", ErrorCategory.InvalidArgument, this));
@@ -221,7 +217,6 @@ namespace evteto.view.powershell.cmdlets {
          }
          if (setParamDescription) {
             AddToBag(PSBoundParametersBag, "Description", paramDescription);
-            setParamDescription = false;
          }
          if (paramDisplayName != null && paramDisplayName.Length > (Int32)256) {
             WriteError(new ErrorRecord(new Exception("Parameter 'DisplayName' exceeds the specified maximum length."), "Invalid argument", ErrorCategory.InvalidArgument, this));
@@ -230,11 +225,9 @@ namespace evteto.view.powershell.cmdlets {
          }
          if (setParamDisplayName) {
             AddToBag(PSBoundParametersBag, "DisplayName", paramDisplayName);
-            setParamDisplayName = false;
          }
          if (setParamCreateRampFactor) {
             AddToBag(PSBoundParametersBag, "CreateRampFactor", paramCreateRampFactor);
-            setParamCreateRampFactor = false;
          }
          try {
             Convert.ToInt32(PSBoundParametersBag.get("CreateRampFactor"));
@@ -249,7 +242,6 @@ namespace evteto.view.powershell.cmdlets {
          }
          if (setParamDeleteRampFactor) {
             AddToBag(PSBoundParametersBag, "DeleteRampFactor", paramDeleteRampFactor);
-            setParamDeleteRampFactor = false;
          }
          try {
             Convert.ToInt32(PSBoundParametersBag.get("DeleteRampFactor"));
@@ -264,15 +256,12 @@ namespace evteto.view.powershell.cmdlets {
          }
          if (setParamUseComposer) {
             AddToBag(PSBoundParametersBag, "UseComposer", paramUseComposer);
-            setParamUseComposer = false;
          }
          if (setParamUseComposerSsl) {
             AddToBag(PSBoundParametersBag, "UseComposerSsl", paramUseComposerSsl);
-            setParamUseComposerSsl = false;
          }
          if (setParamComposerPort) {
             AddToBag(PSBoundParametersBag, "ComposerPort", paramComposerPort);
-            setParamComposerPort = false;
          }
          try {
             Convert.ToInt32(PSBoundParametersBag.get("ComposerPort"));
@@ -287,7 +276,6 @@ namespace evteto.view.powershell.cmdlets {
          }
          if (setParamUseSpaceReclamation) {
             AddToBag(PSBoundParametersBag, "UseSpaceReclamation", paramUseSpaceReclamation);
-            setParamUseSpaceReclamation = false;
          }
 
 

@@ -191,7 +191,6 @@ namespace evteto.view.powershell.cmdlets {
          }
          if (setParamServerName) {
             AddToBag(PSBoundParametersBag, "ServerName", paramServerName);
-            setParamServerName = false;
          }
          if (setParamName) {
             AddToBag(PSBoundParametersBag, "Name", paramName);
@@ -218,15 +217,12 @@ namespace evteto.view.powershell.cmdlets {
          }
          if (setParamUseSsl) {
             AddToBag(PSBoundParametersBag, "UseSsl", paramUseSsl);
-            setParamUseSsl = false;
          }
          if (setParamUsername) {
             AddToBag(PSBoundParametersBag, "Username", paramUsername);
-            setParamUsername = false;
          }
          if (setParamPassword) {
             AddToBag(PSBoundParametersBag, "Password", paramPassword);
-            setParamPassword = false;
          }
          if (paramDescription != null && paramDescription.Length > (Int32)1024) {
             WriteError(new ErrorRecord(new Exception("Parameter 'Description' exceeds the specified maximum length."), "Invalid argument", ErrorCategory.InvalidArgument, this));
@@ -235,7 +231,6 @@ namespace evteto.view.powershell.cmdlets {
          }
          if (setParamDescription) {
             AddToBag(PSBoundParametersBag, "Description", paramDescription);
-            setParamDescription = false;
          }
          if (paramDisplayName != null && paramDisplayName.Length > (Int32)256) {
             WriteError(new ErrorRecord(new Exception("Parameter 'DisplayName' exceeds the specified maximum length."), "Invalid argument", ErrorCategory.InvalidArgument, this));
@@ -244,11 +239,9 @@ namespace evteto.view.powershell.cmdlets {
          }
          if (setParamDisplayName) {
             AddToBag(PSBoundParametersBag, "DisplayName", paramDisplayName);
-            setParamDisplayName = false;
          }
          if (setParamCreateRampFactor) {
             AddToBag(PSBoundParametersBag, "CreateRampFactor", paramCreateRampFactor);
-            setParamCreateRampFactor = false;
          }
          try {
             Convert.ToInt32(PSBoundParametersBag.get("CreateRampFactor"));
@@ -263,7 +256,6 @@ namespace evteto.view.powershell.cmdlets {
          }
          if (setParamDeleteRampFactor) {
             AddToBag(PSBoundParametersBag, "DeleteRampFactor", paramDeleteRampFactor);
-            setParamDeleteRampFactor = false;
          }
          try {
             Convert.ToInt32(PSBoundParametersBag.get("DeleteRampFactor"));
@@ -278,15 +270,12 @@ namespace evteto.view.powershell.cmdlets {
          }
          if (setParamUseComposer) {
             AddToBag(PSBoundParametersBag, "UseComposer", paramUseComposer);
-            setParamUseComposer = false;
          }
          if (setParamUseComposerSsl) {
             AddToBag(PSBoundParametersBag, "UseComposerSsl", paramUseComposerSsl);
-            setParamUseComposerSsl = false;
          }
          if (setParamComposerPort) {
             AddToBag(PSBoundParametersBag, "ComposerPort", paramComposerPort);
-            setParamComposerPort = false;
          }
          try {
             Convert.ToInt32(PSBoundParametersBag.get("ComposerPort"));
@@ -301,7 +290,6 @@ namespace evteto.view.powershell.cmdlets {
          }
          if (setParamUseSpaceReclamation) {
             AddToBag(PSBoundParametersBag, "UseSpaceReclamation", paramUseSpaceReclamation);
-            setParamUseSpaceReclamation = false;
          }
 
 

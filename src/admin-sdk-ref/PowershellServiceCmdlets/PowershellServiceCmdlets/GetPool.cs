@@ -316,7 +316,6 @@ namespace evteto.view.powershell.cmdlets {
                                   "No object",
                                   ErrorCategory.ObjectNotFound,
                                   this));
-            ErrorReported = true;
          }
       }
    }

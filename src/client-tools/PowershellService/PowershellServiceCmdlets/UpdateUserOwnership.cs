@@ -47,7 +47,6 @@ public class UpdateUserOwnership : ViewCmdlet {
         }
         if (this.setParamSid) {
             AddToBag(arguments, "Sid", paramSid);
-            this.setParamSid = false;
         }
 
         ErrorReported = sendRequest("UpdateUserOwnership", arguments, Response);

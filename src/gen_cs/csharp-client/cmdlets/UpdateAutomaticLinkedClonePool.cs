@@ -616,7 +616,6 @@ namespace evteto.view.powershell.cmdlets
             // add 'New Value' only if specified
             if (setParamDescription){
                 AddToBag(requestBag, "Description", paramDescription);
-                setParamDescription = false;
             }
 
             // Optional. Validate:
@@ -629,13 +628,11 @@ namespace evteto.view.powershell.cmdlets
             // add 'New Value' only if specified
             if (setParamDisplayName){
                 AddToBag(requestBag, "DisplayName", paramDisplayName);
-                setParamDisplayName = false;
             }
 
             // add 'New Value' only if specified
             if (setParamDisabled){
                 AddToBag(requestBag, "Disabled", paramDisabled);
-                setParamDisabled = false;
             }
 
             // add 'New Value' only if specified
@@ -647,31 +644,26 @@ namespace evteto.view.powershell.cmdlets
             // add 'New Value' only if specified
             if (setParamVmFolderPath){
                 AddToBag(requestBag, "VmFolderPath", paramVmFolderPath);
-                setParamVmFolderPath = false;
             }
 
             // add 'New Value' only if specified
             if (setParamResourcePoolPath){
                 AddToBag(requestBag, "ResourcePoolPath", paramResourcePoolPath);
-                setParamResourcePoolPath = false;
             }
 
             // add 'New Value' only if specified
             if (setParamParentVmPath){
                 AddToBag(requestBag, "ParentVmPath", paramParentVmPath);
-                setParamParentVmPath = false;
             }
 
             // add 'New Value' only if specified
             if (setParamParentSnapshotPath){
                 AddToBag(requestBag, "ParentSnapshotPath", paramParentSnapshotPath);
-                setParamParentSnapshotPath = false;
             }
 
             // add 'New Value' only if specified
             if (setParamDatastoreSpecs){
                 AddToBag(requestBag, "DatastoreSpecs", paramDatastoreSpecs);
-                setParamDatastoreSpecs = false;
             }
 
             // add 'New Value' only if specified
@@ -683,37 +675,31 @@ namespace evteto.view.powershell.cmdlets
             // add 'New Value' only if specified
             if (setParamOrganizationalUnit){
                 AddToBag(requestBag, "OrganizationalUnit", paramOrganizationalUnit);
-                setParamOrganizationalUnit = false;
             }
 
             // add 'New Value' only if specified
             if (setParamLogoffScript){
                 AddToBag(requestBag, "LogoffScript", paramLogoffScript);
-                setParamLogoffScript = false;
             }
 
             // add 'New Value' only if specified
             if (setParamPostSyncScript){
                 AddToBag(requestBag, "PostSyncScript", paramPostSyncScript);
-                setParamPostSyncScript = false;
             }
 
             // add 'New Value' only if specified
             if (setParamUsevSphereMode){
                 AddToBag(requestBag, "UsevSphereMode", paramUsevSphereMode);
-                setParamUsevSphereMode = false;
             }
 
             // add 'New Value' only if specified
             if (setParamRefreshPolicyType){
                 AddToBag(requestBag, "RefreshPolicyType", paramRefreshPolicyType);
-                setParamRefreshPolicyType = false;
             }
 
             // Optional. Validate:
             if (setParamRefreshPolicyDays){
                 AddToBag(requestBag, "RefreshPolicyDays", paramRefreshPolicyDays);
-                setParamRefreshPolicyDays = false;
             }
             try {
                 int convertResult = Convert.ToInt32(requestBag.get("RefreshPolicyDays"));
@@ -732,7 +718,6 @@ namespace evteto.view.powershell.cmdlets
             // Optional. Validate:
             if (setParamRefreshPolicyUsage){
                 AddToBag(requestBag, "RefreshPolicyUsage", paramRefreshPolicyUsage);
-                setParamRefreshPolicyUsage = false;
             }
             try {
                 int convertResult = Convert.ToInt32(requestBag.get("RefreshPolicyUsage"));
@@ -751,13 +736,11 @@ namespace evteto.view.powershell.cmdlets
             // add 'New Value' only if specified
             if (setParamCustomizationSpecName){
                 AddToBag(requestBag, "CustomizationSpecName", paramCustomizationSpecName);
-                setParamCustomizationSpecName = false;
             }
 
             // Optional. Validate:
             if (setParamMinimumCount){
                 AddToBag(requestBag, "MinimumCount", paramMinimumCount);
-                setParamMinimumCount = false;
             }
             try {
                 int convertResult = Convert.ToInt32(requestBag.get("MinimumCount"));
@@ -776,7 +759,6 @@ namespace evteto.view.powershell.cmdlets
             // Optional. Validate:
             if (setParamMaximumCount){
                 AddToBag(requestBag, "MaximumCount", paramMaximumCount);
-                setParamMaximumCount = false;
             }
             try {
                 int convertResult = Convert.ToInt32(requestBag.get("MaximumCount"));
@@ -795,7 +777,6 @@ namespace evteto.view.powershell.cmdlets
             // Optional. Validate:
             if (setParamHeadroomCount){
                 AddToBag(requestBag, "HeadroomCount", paramHeadroomCount);
-                setParamHeadroomCount = false;
             }
             try {
                 int convertResult = Convert.ToInt32(requestBag.get("HeadroomCount"));
@@ -814,7 +795,6 @@ namespace evteto.view.powershell.cmdlets
             // Optional. Validate:
             if (setParamMinProvisionedDesktops){
                 AddToBag(requestBag, "MinProvisionedDesktops", paramMinProvisionedDesktops);
-                setParamMinProvisionedDesktops = false;
             }
             try {
                 int convertResult = Convert.ToInt32(requestBag.get("MinProvisionedDesktops"));
@@ -833,55 +813,46 @@ namespace evteto.view.powershell.cmdlets
             // add 'New Value' only if specified
             if (setParamDeletePolicy){
                 AddToBag(requestBag, "DeletePolicy", paramDeletePolicy);
-                setParamDeletePolicy = false;
             }
 
             // add 'New Value' only if specified
             if (setParamDnsSuffix){
                 AddToBag(requestBag, "DnsSuffix", paramDnsSuffix);
-                setParamDnsSuffix = false;
             }
 
             // add 'New Value' only if specified
             if (setParamNamePrefix){
                 AddToBag(requestBag, "NamePrefix", paramNamePrefix);
-                setParamNamePrefix = false;
             }
 
             // add 'New Value' only if specified
             if (setParamPowerPolicy){
                 AddToBag(requestBag, "PowerPolicy", paramPowerPolicy);
-                setParamPowerPolicy = false;
             }
 
             // add 'New Value' only if specified
             if (setParamIsProvisioningEnabled){
                 AddToBag(requestBag, "IsProvisioningEnabled", paramIsProvisioningEnabled);
-                setParamIsProvisioningEnabled = false;
             }
 
             // add 'New Value' only if specified
             if (setParamSuspendProvisioningOnError){
                 AddToBag(requestBag, "SuspendProvisioningOnError", paramSuspendProvisioningOnError);
-                setParamSuspendProvisioningOnError = false;
             }
 
             // add 'New Value' only if specified
             if (setParamIsUserResetAllowed){
                 AddToBag(requestBag, "IsUserResetAllowed", paramIsUserResetAllowed);
-                setParamIsUserResetAllowed = false;
             }
 
             // add 'New Value' only if specified
             if (setParamDataDiskLetter){
                 AddToBag(requestBag, "DataDiskLetter", paramDataDiskLetter);
-                setParamDataDiskLetter = false;
             }
 
             // Optional. Validate:
             if (setParamDataDiskSize){
                 AddToBag(requestBag, "DataDiskSize", paramDataDiskSize);
-                setParamDataDiskSize = false;
             }
             try {
                 int convertResult = Convert.ToInt32(requestBag.get("DataDiskSize"));
@@ -900,7 +871,6 @@ namespace evteto.view.powershell.cmdlets
             // Optional. Validate:
             if (setParamTempDiskSize){
                 AddToBag(requestBag, "TempDiskSize", paramTempDiskSize);
-                setParamTempDiskSize = false;
             }
             try {
                 int convertResult = Convert.ToInt32(requestBag.get("TempDiskSize"));
@@ -919,49 +889,41 @@ namespace evteto.view.powershell.cmdlets
             // add 'New Value' only if specified
             if (setParamAutoLogoffTime){
                 AddToBag(requestBag, "AutoLogoffTime", paramAutoLogoffTime);
-                setParamAutoLogoffTime = false;
             }
 
             // add 'New Value' only if specified
             if (setParamAllowMultipleSessions){
                 AddToBag(requestBag, "AllowMultipleSessions", paramAllowMultipleSessions);
-                setParamAllowMultipleSessions = false;
             }
 
             // add 'New Value' only if specified
             if (setParamFolderId){
                 AddToBag(requestBag, "FolderId", paramFolderId);
-                setParamFolderId = false;
             }
 
             // add 'New Value' only if specified
             if (setParamDefaultProtocol){
                 AddToBag(requestBag, "DefaultProtocol", paramDefaultProtocol);
-                setParamDefaultProtocol = false;
             }
 
             // add 'New Value' only if specified
             if (setParamAllowProtocolOverride){
                 AddToBag(requestBag, "AllowProtocolOverride", paramAllowProtocolOverride);
-                setParamAllowProtocolOverride = false;
             }
 
             // add 'New Value' only if specified
             if (setParamFlashQuality){
                 AddToBag(requestBag, "FlashQuality", paramFlashQuality);
-                setParamFlashQuality = false;
             }
 
             // add 'New Value' only if specified
             if (setParamFlashThrottling){
                 AddToBag(requestBag, "FlashThrottling", paramFlashThrottling);
-                setParamFlashThrottling = false;
             }
 
             // Optional. Validate:
             if (setParamSeSparseThreshold){
                 AddToBag(requestBag, "SeSparseThreshold", paramSeSparseThreshold);
-                setParamSeSparseThreshold = false;
             }
             try {
                 long convertResult = Convert.ToInt64(requestBag.get("SeSparseThreshold"));
@@ -980,7 +942,6 @@ namespace evteto.view.powershell.cmdlets
             // add 'New Value' only if specified
             if (setParamNetworkLabelConfigFile){
                 AddToBag(requestBag, "NetworkLabelConfigFile", paramNetworkLabelConfigFile);
-                setParamNetworkLabelConfigFile = false;
             }
 
             ErrorReported = sendRequest("UpdateAutomaticLinkedClonePool", requestBag, Response);

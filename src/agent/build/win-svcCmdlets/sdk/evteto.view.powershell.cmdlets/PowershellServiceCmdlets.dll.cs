@@ -35,6 +35,7 @@ namespace evteto.view.powershell.cmdlets
         public bool sendRequest (string hint, PropertyBag Params, PropertyBag Response)
         {
             int retryConnect = 1;
+            int retryChannel = 1;
             while (retryConnect-- > 0) {
                 if (!mfw.connectDefault ()) {
                     sysmsg.debug ("connectDefault FAILED");
@@ -44,7 +45,7 @@ namespace evteto.view.powershell.cmdlets
 
                 Response.clear ();
                 mfw.MsgSendResult rc = mfw.SendMsg ("PowershellService", hint, Params, ref Response);
-                if (rc == mfw.MsgSendResult.ErrCHANNEL) {
+                if (rc == mfw.MsgSendResult.ErrCHANNEL && retryChannel-- > 0) {
                     sysmsg.debug ("Got channel shutdown, retry");
                     mfw.closeChannel ();
                     Response.clear ();
@@ -515,7 +516,6 @@ namespace evteto.view.powershell.cmdlets
                 }
                 WriteError (new ErrorRecord (new Exception (reportText),
                                              "No object", ErrorCategory.ObjectNotFound, this));
-                ErrorReported = true;
             }
         }
     }
@@ -698,7 +698,6 @@ namespace evteto.view.powershell.cmdlets
                 }
                 WriteError (new ErrorRecord (new Exception (reportText),
                                              "No object", ErrorCategory.ObjectNotFound, this));
-                ErrorReported = true;
             }
         }
     }

@@ -373,7 +373,6 @@ namespace evteto.view.powershell.cmdlets
             }
             WriteError(new ErrorRecord(new Exception(noObjMsg), "No object",
                                        ErrorCategory.ObjectNotFound, this));
-            ErrorReported = true;
          }
 
 
