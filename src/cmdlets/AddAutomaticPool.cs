@@ -365,12 +365,12 @@ namespace evteto.view.powershell.cmdlets {
          try {
             Convert.ToInt32(request.get("MinimumCount"));
          }
-         catch (FormatException e) {
+         catch (FormatException) {
             WriteError(new ErrorRecord(new Exception("Parameter 'MinimumCount=" + request.get("MinimumCount") + "' contains non-numeric characters"), "Invalid argument", ErrorCategory.InvalidArgument, this));
             ErrorReported = true;
             return;
          }
-         catch (OverflowException e) {
+         catch (OverflowException) {
             WriteError(new ErrorRecord(new Exception("Parameter 'MinimumCount=" + request.get("MinimumCount") + "' is too large or too small for an Int32"), "Invalid argument", ErrorCategory.InvalidArgument, this));
             ErrorReported = true;
             return;
@@ -382,12 +382,12 @@ namespace evteto.view.powershell.cmdlets {
          try {
             Convert.ToInt32(request.get("MaximumCount"));
          }
-         catch (FormatException e) {
+         catch (FormatException) {
             WriteError(new ErrorRecord(new Exception("Parameter 'MaximumCount=" + request.get("MaximumCount") + "' contains non-numeric characters"), "Invalid argument", ErrorCategory.InvalidArgument, this));
             ErrorReported = true;
             return;
          }
-         catch (OverflowException e) {
+         catch (OverflowException) {
             WriteError(new ErrorRecord(new Exception("Parameter 'MaximumCount=" + request.get("MaximumCount") + "' is too large or too small for an Int32"), "Invalid argument", ErrorCategory.InvalidArgument, this));
             ErrorReported = true;
             return;
@@ -399,12 +399,12 @@ namespace evteto.view.powershell.cmdlets {
          try {
             Convert.ToInt32(request.get("HeadroomCount"));
          }
-         catch (FormatException e) {
+         catch (FormatException) {
             WriteError(new ErrorRecord(new Exception("Parameter 'HeadroomCount=" + request.get("HeadroomCount") + "' contains non-numeric characters"), "Invalid argument", ErrorCategory.InvalidArgument, this));
             ErrorReported = true;
             return;
          }
-         catch (OverflowException e) {
+         catch (OverflowException) {
             WriteError(new ErrorRecord(new Exception("Parameter 'HeadroomCount=" + request.get("HeadroomCount") + "' is too large or too small for an Int32"), "Invalid argument", ErrorCategory.InvalidArgument, this));
             ErrorReported = true;
             return;

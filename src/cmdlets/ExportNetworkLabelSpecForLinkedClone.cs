@@ -116,11 +116,11 @@ namespace evteto.view.powershell.cmdlets {
 			}
 			try {
 				Convert.ToInt32(bag.get("MaxVMsPerNetworkLabel"));
-			} catch (FormatException fe) {
+			} catch (FormatException) {
 				WriteError(new ErrorRecord(new Exception("Parameter 'MaxVMsPerNetworkLabel=" + bag.get("MaxVMsPerNetworkLabel") + "' contains non-numeric characters"), "Invalid argument", ErrorCategory.InvalidArgument, this));
 				ErrorReported = true;
 				return;
-			} catch (OverflowException oe) {
+			} catch (OverflowException) {
 				WriteError(new ErrorRecord(new Exception("Parameter 'MaxVMsPerNetworkLabel=" + bag.get("MaxVMsPerNetworkLabel") + "' is too large or too small for an Int32"), "Invalid argument", ErrorCategory.InvalidArgument, this));
 				ErrorReported = true;
 				return;

@@ -702,13 +702,13 @@ namespace evteto.view.powershell.cmdlets
                 AddToBag(requestBag, "RefreshPolicyDays", paramRefreshPolicyDays);
             }
             try {
-                int convertResult = Convert.ToInt32(requestBag.get("RefreshPolicyDays"));
-            } catch (System.FormatException fe) {
+                Convert.ToInt32(requestBag.get("RefreshPolicyDays"));
+            } catch (System.FormatException) {
                 WriteError(new ErrorRecord(new Exception("Parameter 'RefreshPolicyDays=" + requestBag.get("RefreshPolicyDays") + "' contains non-numeric characters"),
                     "Invalid argument", ErrorCategory.InvalidArgument, this));
                 ErrorReported = true;
                 return;
-            } catch (System.OverflowException oe) {
+            } catch (System.OverflowException) {
                 WriteError(new ErrorRecord(new Exception("Parameter 'RefreshPolicyDays=" + requestBag.get("RefreshPolicyDays") + "' is too large or too small for an Int32"),
                     "Invalid argument", ErrorCategory.InvalidArgument, this));
                 ErrorReported = true;
@@ -720,13 +720,13 @@ namespace evteto.view.powershell.cmdlets
                 AddToBag(requestBag, "RefreshPolicyUsage", paramRefreshPolicyUsage);
             }
             try {
-                int convertResult = Convert.ToInt32(requestBag.get("RefreshPolicyUsage"));
-            } catch (System.FormatException fe) {
+                Convert.ToInt32(requestBag.get("RefreshPolicyUsage"));
+            } catch (System.FormatException) {
                 WriteError(new ErrorRecord(new Exception("Parameter 'RefreshPolicyUsage=" + requestBag.get("RefreshPolicyUsage") + "' contains non-numeric characters"),
                     "Invalid argument", ErrorCategory.InvalidArgument, this));
                 ErrorReported = true;
                 return;
-            } catch (System.OverflowException oe) {
+            } catch (System.OverflowException) {
                 WriteError(new ErrorRecord(new Exception("Parameter 'RefreshPolicyUsage=" + requestBag.get("RefreshPolicyUsage") + "' is too large or too small for an Int32"),
                     "Invalid argument", ErrorCategory.InvalidArgument, this));
                 ErrorReported = true;
@@ -743,13 +743,13 @@ namespace evteto.view.powershell.cmdlets
                 AddToBag(requestBag, "MinimumCount", paramMinimumCount);
             }
             try {
-                int convertResult = Convert.ToInt32(requestBag.get("MinimumCount"));
-            } catch (System.FormatException fe) {
+                Convert.ToInt32(requestBag.get("MinimumCount"));
+            } catch (System.FormatException) {
                 WriteError(new ErrorRecord(new Exception("Parameter 'MinimumCount=" + requestBag.get("MinimumCount") + "' contains non-numeric characters"),
                     "Invalid argument", ErrorCategory.InvalidArgument, this));
                 ErrorReported = true;
                 return;
-            } catch (System.OverflowException oe) {
+            } catch (System.OverflowException) {
                 WriteError(new ErrorRecord(new Exception("Parameter 'MinimumCount=" + requestBag.get("MinimumCount") + "' is too large or too small for an Int32"),
                     "Invalid argument", ErrorCategory.InvalidArgument, this));
                 ErrorReported = true;
@@ -761,13 +761,13 @@ namespace evteto.view.powershell.cmdlets
                 AddToBag(requestBag, "MaximumCount", paramMaximumCount);
             }
             try {
-                int convertResult = Convert.ToInt32(requestBag.get("MaximumCount"));
-            } catch (System.FormatException fe) {
+                Convert.ToInt32(requestBag.get("MaximumCount"));
+            } catch (System.FormatException) {
                 WriteError(new ErrorRecord(new Exception("Parameter 'MaximumCount=" + requestBag.get("MaximumCount") + "' contains non-numeric characters"),
                     "Invalid argument", ErrorCategory.InvalidArgument, this));
                 ErrorReported = true;
                 return;
-            } catch (System.OverflowException oe) {
+            } catch (System.OverflowException) {
                 WriteError(new ErrorRecord(new Exception("Parameter 'MaximumCount=" + requestBag.get("MaximumCount") + "' is too large or too small for an Int32"),
                     "Invalid argument", ErrorCategory.InvalidArgument, this));
                 ErrorReported = true;
@@ -779,13 +779,13 @@ namespace evteto.view.powershell.cmdlets
                 AddToBag(requestBag, "HeadroomCount", paramHeadroomCount);
             }
             try {
-                int convertResult = Convert.ToInt32(requestBag.get("HeadroomCount"));
-            } catch (System.FormatException fe) {
+                Convert.ToInt32(requestBag.get("HeadroomCount"));
+            } catch (System.FormatException) {
                 WriteError(new ErrorRecord(new Exception("Parameter 'HeadroomCount=" + requestBag.get("HeadroomCount") + "' contains non-numeric characters"),
                     "Invalid argument", ErrorCategory.InvalidArgument, this));
                 ErrorReported = true;
                 return;
-            } catch (System.OverflowException oe) {
+            } catch (System.OverflowException) {
                 WriteError(new ErrorRecord(new Exception("Parameter 'HeadroomCount=" + requestBag.get("HeadroomCount") + "' is too large or too small for an Int32"),
                     "Invalid argument", ErrorCategory.InvalidArgument, this));
                 ErrorReported = true;
@@ -797,13 +797,13 @@ namespace evteto.view.powershell.cmdlets
                 AddToBag(requestBag, "MinProvisionedDesktops", paramMinProvisionedDesktops);
             }
             try {
-                int convertResult = Convert.ToInt32(requestBag.get("MinProvisionedDesktops"));
-            } catch (System.FormatException fe) {
+                Convert.ToInt32(requestBag.get("MinProvisionedDesktops"));
+            } catch (System.FormatException) {
                 WriteError(new ErrorRecord(new Exception("Parameter 'MinProvisionedDesktops=" + requestBag.get("MinProvisionedDesktops") + "' contains non-numeric characters"),
                     "Invalid argument", ErrorCategory.InvalidArgument, this));
                 ErrorReported = true;
                 return;
-            } catch (System.OverflowException oe) {
+            } catch (System.OverflowException) {
                 WriteError(new ErrorRecord(new Exception("Parameter 'MinProvisionedDesktops=" + requestBag.get("MinProvisionedDesktops") + "' is too large or too small for an Int32"),
                     "Invalid argument", ErrorCategory.InvalidArgument, this));
                 ErrorReported = true;
@@ -855,13 +855,13 @@ namespace evteto.view.powershell.cmdlets
                 AddToBag(requestBag, "DataDiskSize", paramDataDiskSize);
             }
             try {
-                int convertResult = Convert.ToInt32(requestBag.get("DataDiskSize"));
-            } catch (System.FormatException fe) {
+                Convert.ToInt32(requestBag.get("DataDiskSize"));
+            } catch (System.FormatException) {
                 WriteError(new ErrorRecord(new Exception("Parameter 'DataDiskSize=" + requestBag.get("DataDiskSize") + "' contains non-numeric characters"),
                     "Invalid argument", ErrorCategory.InvalidArgument, this));
                 ErrorReported = true;
                 return;
-            } catch (System.OverflowException oe) {
+            } catch (System.OverflowException) {
                 WriteError(new ErrorRecord(new Exception("Parameter 'DataDiskSize=" + requestBag.get("DataDiskSize") + "' is too large or too small for an Int32"),
                     "Invalid argument", ErrorCategory.InvalidArgument, this));
                 ErrorReported = true;
@@ -873,13 +873,13 @@ namespace evteto.view.powershell.cmdlets
                 AddToBag(requestBag, "TempDiskSize", paramTempDiskSize);
             }
             try {
-                int convertResult = Convert.ToInt32(requestBag.get("TempDiskSize"));
-            } catch (System.FormatException fe) {
+                Convert.ToInt32(requestBag.get("TempDiskSize"));
+            } catch (System.FormatException) {
                 WriteError(new ErrorRecord(new Exception("Parameter 'TempDiskSize=" + requestBag.get("TempDiskSize") + "' contains non-numeric characters"),
                     "Invalid argument", ErrorCategory.InvalidArgument, this));
                 ErrorReported = true;
                 return;
-            } catch (System.OverflowException oe) {
+            } catch (System.OverflowException) {
                 WriteError(new ErrorRecord(new Exception("Parameter 'TempDiskSize=" + requestBag.get("TempDiskSize") + "' is too large or too small for an Int32"),
                     "Invalid argument", ErrorCategory.InvalidArgument, this));
                 ErrorReported = true;
@@ -926,13 +926,13 @@ namespace evteto.view.powershell.cmdlets
                 AddToBag(requestBag, "SeSparseThreshold", paramSeSparseThreshold);
             }
             try {
-                long convertResult = Convert.ToInt64(requestBag.get("SeSparseThreshold"));
-            } catch (System.FormatException fe) {
+                Convert.ToInt64(requestBag.get("SeSparseThreshold"));
+            } catch (System.FormatException) {
                 WriteError(new ErrorRecord(new Exception("Parameter 'SeSparseThreshold=" + requestBag.get("SeSparseThreshold") + "' contains non-numeric characters"),
                     "Invalid argument", ErrorCategory.InvalidArgument, this));
                 ErrorReported = true;
                 return;
-            } catch (System.OverflowException oe) {
+            } catch (System.OverflowException) {
                 WriteError(new ErrorRecord(new Exception("Parameter 'SeSparseThreshold=" + requestBag.get("SeSparseThreshold") + "' is too large or too small for an Int64"),
                     "Invalid argument", ErrorCategory.InvalidArgument, this));
                 ErrorReported = true;
