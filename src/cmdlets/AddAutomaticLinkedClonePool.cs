@@ -398,7 +398,7 @@ namespace evteto.view.powershell.cmdlets
                 ErrorReported = true;
                 return;
             }
-            if (setParamPool_id != false)
+            if (setParamPool_id)
             {
                 AddToBag(Request, "Pool_id", paramPool_id);
                 setParamPool_id = false;
@@ -413,7 +413,7 @@ namespace evteto.view.powershell.cmdlets
                 ErrorReported = true;
                 return;
             }
-            if (setParamDescription != false)
+            if (setParamDescription)
             {
                 AddToBag(Request, "Description", paramDescription);
                 setParamDescription = false;
@@ -428,92 +428,92 @@ namespace evteto.view.powershell.cmdlets
                 ErrorReported = true;
                 return;
             }
-            if (setParamDisplayName != false)
+            if (setParamDisplayName)
             {
                 AddToBag(Request, "DisplayName", paramDisplayName);
                 setParamDisplayName = false;
             }
-            if (setParamDisabled != false)
+            if (setParamDisabled)
             {
                 AddToBag(Request, "Disabled", paramDisabled);
                 setParamDisabled = false;
             }
-            if (setParamthreedRender != false)
+            if (setParamthreedRender)
             {
                 AddToBag(Request, "threedRender", paramthreedRender);
                 setParamthreedRender = false;
             }
-            if (setParamVc_id != false)
+            if (setParamVc_id)
             {
                 AddToBag(Request, "Vc_id", paramVc_id);
                 setParamVc_id = false;
             }
-            if (setParamPersistence != false)
+            if (setParamPersistence)
             {
                 AddToBag(Request, "Persistence", paramPersistence);
                 setParamPersistence = false;
             }
-            if (setParamVmFolderPath != false)
+            if (setParamVmFolderPath)
             {
                 AddToBag(Request, "VmFolderPath", paramVmFolderPath);
                 setParamVmFolderPath = false;
             }
-            if (setParamResourcePoolPath != false)
+            if (setParamResourcePoolPath)
             {
                 AddToBag(Request, "ResourcePoolPath", paramResourcePoolPath);
                 setParamResourcePoolPath = false;
             }
-            if (setParamParentVmPath != false)
+            if (setParamParentVmPath)
             {
                 AddToBag(Request, "ParentVmPath", paramParentVmPath);
                 setParamParentVmPath = false;
             }
-            if (setParamParentSnapshotPath != false)
+            if (setParamParentSnapshotPath)
             {
                 AddToBag(Request, "ParentSnapshotPath", paramParentSnapshotPath);
                 setParamParentSnapshotPath = false;
             }
-            if (setParamDatastoreSpecs != false)
+            if (setParamDatastoreSpecs)
             {
                 AddToBag(Request, "DatastoreSpecs", paramDatastoreSpecs);
                 setParamDatastoreSpecs = false;
             }
-            if (setParamComposer_ad_id != false)
+            if (setParamComposer_ad_id)
             {
                 AddToBag(Request, "Composer_ad_id", paramComposer_ad_id);
                 setParamComposer_ad_id = false;
             }
-            if (setParamOrganizationalUnit != false)
+            if (setParamOrganizationalUnit)
             {
                 AddToBag(Request, "OrganizationalUnit", paramOrganizationalUnit);
                 setParamOrganizationalUnit = false;
             }
-            if (setParamLogoffScript != false)
+            if (setParamLogoffScript)
             {
                 AddToBag(Request, "LogoffScript", paramLogoffScript);
                 setParamLogoffScript = false;
             }
-            if (setParamPostSyncScript != false)
+            if (setParamPostSyncScript)
             {
                 AddToBag(Request, "PostSyncScript", paramPostSyncScript);
                 setParamPostSyncScript = false;
             }
-            if (setParamUseUserDataDisk != false)
+            if (setParamUseUserDataDisk)
             {
                 AddToBag(Request, "UseUserDataDisk", paramUseUserDataDisk);
                 setParamUseUserDataDisk = false;
             }
-            if (setParamUseTempDisk != false)
+            if (setParamUseTempDisk)
             {
                 AddToBag(Request, "UseTempDisk", paramUseTempDisk);
                 setParamUseTempDisk = false;
             }
-            if (setParamDataDiskLetter != false)
+            if (setParamDataDiskLetter)
             {
                 AddToBag(Request, "DataDiskLetter", paramDataDiskLetter);
                 setParamDataDiskLetter = false;
             }
-            if (setParamDataDiskSize != false)
+            if (setParamDataDiskSize)
             {
                 AddToBag(Request, "DataDiskSize", paramDataDiskSize);
                 setParamDataDiskSize = false;
@@ -542,7 +542,7 @@ namespace evteto.view.powershell.cmdlets
                 ErrorReported = true;
                 return;
             }
-            if (setParamTempDiskSize != false)
+            if (setParamTempDiskSize)
             {
                 AddToBag(Request, "TempDiskSize", paramTempDiskSize);
                 setParamTempDiskSize = false;
@@ -571,12 +571,12 @@ namespace evteto.view.powershell.cmdlets
                 ErrorReported = true;
                 return;
             }
-            if (setParamRefreshPolicyType != false)
+            if (setParamRefreshPolicyType)
             {
                 AddToBag(Request, "RefreshPolicyType", paramRefreshPolicyType);
                 setParamRefreshPolicyType = false;
             }
-            if (setParamRefreshPolicyDays != false)
+            if (setParamRefreshPolicyDays)
             {
                 AddToBag(Request, "RefreshPolicyDays", paramRefreshPolicyDays);
                 setParamRefreshPolicyDays = false;
@@ -605,7 +605,7 @@ namespace evteto.view.powershell.cmdlets
                 ErrorReported = true;
                 return;
             }
-            if (setParamRefreshPolicyUsage != false)
+            if (setParamRefreshPolicyUsage)
             {
                 AddToBag(Request, "RefreshPolicyUsage", paramRefreshPolicyUsage);
                 setParamRefreshPolicyUsage = false;
@@ -634,12 +634,12 @@ namespace evteto.view.powershell.cmdlets
                 ErrorReported = true;
                 return;
             }
-            if (setParamCustomizationSpecName != false)
+            if (setParamCustomizationSpecName)
             {
                 AddToBag(Request, "CustomizationSpecName", paramCustomizationSpecName);
                 setParamCustomizationSpecName = false;
             }
-            if (setParamMinimumCount != false)
+            if (setParamMinimumCount)
             {
                 AddToBag(Request, "MinimumCount", paramMinimumCount);
                 setParamMinimumCount = false;
@@ -668,7 +668,7 @@ namespace evteto.view.powershell.cmdlets
                 ErrorReported = true;
                 return;
             }
-            if (setParamMaximumCount != false)
+            if (setParamMaximumCount)
             {
                 AddToBag(Request, "MaximumCount", paramMaximumCount);
                 setParamMaximumCount = false;
@@ -697,7 +697,7 @@ namespace evteto.view.powershell.cmdlets
                 ErrorReported = true;
                 return;
             }
-            if (setParamHeadroomCount != false)
+            if (setParamHeadroomCount)
             {
                 AddToBag(Request, "HeadroomCount", paramHeadroomCount);
                 setParamHeadroomCount = false;
@@ -726,7 +726,7 @@ namespace evteto.view.powershell.cmdlets
                 ErrorReported = true;
                 return;
             }
-            if (setParamMinProvisionedDesktops != false)
+            if (setParamMinProvisionedDesktops)
             {
                 AddToBag(Request, "MinProvisionedDesktops", paramMinProvisionedDesktops);
                 setParamMinProvisionedDesktops = false;
@@ -755,82 +755,82 @@ namespace evteto.view.powershell.cmdlets
                 ErrorReported = true;
                 return;
             }
-            if (setParamDeletePolicy != false)
+            if (setParamDeletePolicy)
             {
                 AddToBag(Request, "DeletePolicy", paramDeletePolicy);
                 setParamDeletePolicy = false;
             }
-            if (setParamDnsSuffix != false)
+            if (setParamDnsSuffix)
             {
                 AddToBag(Request, "DnsSuffix", paramDnsSuffix);
                 setParamDnsSuffix = false;
             }
-            if (setParamNamePrefix != false)
+            if (setParamNamePrefix)
             {
                 AddToBag(Request, "NamePrefix", paramNamePrefix);
                 setParamNamePrefix = false;
             }
-            if (setParamPowerPolicy != false)
+            if (setParamPowerPolicy)
             {
                 AddToBag(Request, "PowerPolicy", paramPowerPolicy);
                 setParamPowerPolicy = false;
             }
-            if (setParamIsProvisioningEnabled != false)
+            if (setParamIsProvisioningEnabled)
             {
                 AddToBag(Request, "IsProvisioningEnabled", paramIsProvisioningEnabled);
                 setParamIsProvisioningEnabled = false;
             }
-            if (setParamSuspendProvisioningOnError != false)
+            if (setParamSuspendProvisioningOnError)
             {
                 AddToBag(Request, "SuspendProvisioningOnError", paramSuspendProvisioningOnError);
                 setParamSuspendProvisioningOnError = false;
             }
-            if (setParamIsUserResetAllowed != false)
+            if (setParamIsUserResetAllowed)
             {
                 AddToBag(Request, "IsUserResetAllowed", paramIsUserResetAllowed);
                 setParamIsUserResetAllowed = false;
             }
-            if (setParamAutoLogoffTime != false)
+            if (setParamAutoLogoffTime)
             {
                 AddToBag(Request, "AutoLogoffTime", paramAutoLogoffTime);
                 setParamAutoLogoffTime = false;
             }
-            if (setParamAllowMultipleSessions != false)
+            if (setParamAllowMultipleSessions)
             {
                 AddToBag(Request, "AllowMultipleSessions", paramAllowMultipleSessions);
                 setParamAllowMultipleSessions = false;
             }
-            if (setParamFolderId != false)
+            if (setParamFolderId)
             {
                 AddToBag(Request, "FolderId", paramFolderId);
                 setParamFolderId = false;
             }
-            if (setParamDefaultProtocol != false)
+            if (setParamDefaultProtocol)
             {
                 AddToBag(Request, "DefaultProtocol", paramDefaultProtocol);
                 setParamDefaultProtocol = false;
             }
-            if (setParamAllowProtocolOverride != false)
+            if (setParamAllowProtocolOverride)
             {
                 AddToBag(Request, "AllowProtocolOverride", paramAllowProtocolOverride);
                 setParamAllowProtocolOverride = false;
             }
-            if (setParamFlashQuality != false)
+            if (setParamFlashQuality)
             {
                 AddToBag(Request, "FlashQuality", paramFlashQuality);
                 setParamFlashQuality = false;
             }
-            if (setParamFlashThrottling != false)
+            if (setParamFlashThrottling)
             {
                 AddToBag(Request, "FlashThrottling", paramFlashThrottling);
                 setParamFlashThrottling = false;
             }
-            if (setParamUseSeSparseDiskFormat != false)
+            if (setParamUseSeSparseDiskFormat)
             {
                 AddToBag(Request, "UseSeSparseDiskFormat", paramUseSeSparseDiskFormat);
                 setParamUseSeSparseDiskFormat = false;
             }
-            if (setParamSeSparseThreshold != false)
+            if (setParamSeSparseThreshold)
             {
                 AddToBag(Request, "SeSparseThreshold", paramSeSparseThreshold);
                 setParamSeSparseThreshold = false;
@@ -859,7 +859,7 @@ namespace evteto.view.powershell.cmdlets
                 ErrorReported = true;
                 return;
             }
-            if (setParamNetworkLabelConfigFile != false)
+            if (setParamNetworkLabelConfigFile)
             {
                 AddToBag(Request, "NetworkLabelConfigFile", paramNetworkLabelConfigFile);
                 setParamNetworkLabelConfigFile = false;

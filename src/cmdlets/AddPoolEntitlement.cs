@@ -49,7 +49,7 @@ namespace evteto.view.powershell.cmdlets {
          }
 
          PropertyBag PSBoundParametersBag = new PropertyBag();
-         if (paramPool_id != null && paramPool_id.Length > (Int32)64) {
+         if (paramPool_id != null && paramPool_id.Length > 64) {
             WriteError(new ErrorRecord(new Exception("Parameter 'Pool_id' exceeds the specified maximum length."), "Invalid argument", ErrorCategory.InvalidArgument, this));
             ErrorReported = true;
             return;

@@ -95,7 +95,7 @@ namespace evteto.view.powershell.cmdlets {
 
             if (root.isBag(i)) {
                PropertyBag root_child = root.getBag(i);
-               valCompare = (string)root_child.get("Monitor");
+               valCompare = root_child.get("Monitor");
             }
             else {
                valCompare = root.getName(i);
@@ -105,7 +105,7 @@ namespace evteto.view.powershell.cmdlets {
 
             if (root.isBag(i)) {
                PropertyBag root_child = root.getBag(i);
-               valCompare = (string)root_child.get("Monitor_id");
+               valCompare = root_child.get("Monitor_id");
             }
             else {
                valCompare = root.getName(i);

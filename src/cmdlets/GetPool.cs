@@ -225,63 +225,63 @@ namespace evteto.view.powershell.cmdlets {
             String val_compare = null;
             if (response1.isBag(i1)) {
                PropertyBag tempBag11 = response1.getBag(i1);
-               val_compare = (String)tempBag11.get("Pool_id");
+               val_compare = tempBag11.get("Pool_id");
             } else {
-               val_compare = (String)response1.getName(i1);
+               val_compare = response1.getName(i1);
             }
             if (!pipeFilter_Pool_id(val_compare)) {
                continue;
             }
             if (response1.isBag(i1)) {
                PropertyBag tempBag12 = response1.getBag(i1);
-               val_compare = (String)tempBag12.get("DisplayName");
+               val_compare = tempBag12.get("DisplayName");
             } else {
-               val_compare = (String)response1.getName(i1);
+               val_compare = response1.getName(i1);
             }
             if (!pipeFilter_DisplayName(val_compare)) {
                continue;
             }
             if (response1.isBag(i1)) {
                PropertyBag tempBag13 = response1.getBag(i1);
-               val_compare = (String)tempBag13.get("Description");
+               val_compare = tempBag13.get("Description");
             } else {
-               val_compare = (String)response1.getName(i1);
+               val_compare = response1.getName(i1);
             }
             if (!pipeFilter_Description(val_compare)) {
                continue;
             }
             if (response1.isBag(i1)) {
                PropertyBag tempBag14 = response1.getBag(i1);
-               val_compare = (String)tempBag14.get("Enabled");
+               val_compare = tempBag14.get("Enabled");
             } else {
-               val_compare = (String)response1.getName(i1);
+               val_compare = response1.getName(i1);
             }
             if (!pipeFilter_Enabled(val_compare)) {
                continue;
             }
             if (response1.isBag(i1)) {
                PropertyBag tempBag15 = response1.getBag(i1);
-               val_compare = (String)tempBag15.get("Protocol");
+               val_compare = tempBag15.get("Protocol");
             } else {
-               val_compare = (String)response1.getName(i1);
+               val_compare = response1.getName(i1);
             }
             if (!pipeFilter_Protocol(val_compare)) {
                continue;
             }
             if (response1.isBag(i1)) {
                PropertyBag tempBag16 = response1.getBag(i1);
-               val_compare = (String)tempBag16.get("VcServerName");
+               val_compare = tempBag16.get("VcServerName");
             } else {
-               val_compare = (String)response1.getName(i1);
+               val_compare = response1.getName(i1);
             }
             if (!pipeFilter_VcServerName(val_compare)) {
                continue;
             }
             if (response1.isBag(i1)) {
                PropertyBag tempBag17 = response1.getBag(i1);
-               val_compare = (String)tempBag17.get("PoolType");
+               val_compare = tempBag17.get("PoolType");
             } else {
-               val_compare = (String)response1.getName(i1);
+               val_compare = response1.getName(i1);
             }
             if (!pipeFilter_PoolType(val_compare)) {
                continue;

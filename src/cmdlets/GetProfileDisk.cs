@@ -227,7 +227,7 @@ namespace evteto.view.powershell.cmdlets {
 
             if (root.isBag(i)) {
                PropertyBag root_child = root.getBag(i);
-               valCompare = (string)root_child.get("Name");
+               valCompare = root_child.get("Name");
             }
             else {
                valCompare = root.getName(i);
@@ -237,7 +237,7 @@ namespace evteto.view.powershell.cmdlets {
 
             if (root.isBag(i)) {
                PropertyBag root_child = root.getBag(i);
-               valCompare = (string)root_child.get("Username");
+               valCompare = root_child.get("Username");
             }
             else {
                valCompare = root.getName(i);
@@ -247,7 +247,7 @@ namespace evteto.view.powershell.cmdlets {
 
             if (root.isBag(i)) {
                PropertyBag root_child = root.getBag(i);
-               valCompare = (string)root_child.get("VmName");
+               valCompare = root_child.get("VmName");
             }
             else {
                valCompare = root.getName(i);
@@ -257,7 +257,7 @@ namespace evteto.view.powershell.cmdlets {
 
             if (root.isBag(i)) {
                PropertyBag root_child = root.getBag(i);
-               valCompare = (string)root_child.get("LastPool");
+               valCompare = root_child.get("LastPool");
             }
             else {
                valCompare = root.getName(i);
@@ -267,7 +267,7 @@ namespace evteto.view.powershell.cmdlets {
 
             if (root.isBag(i)) {
                PropertyBag root_child = root.getBag(i);
-               valCompare = (string)root_child.get("DataStore");
+               valCompare = root_child.get("DataStore");
             }
             else {
                valCompare = root.getName(i);
@@ -277,7 +277,7 @@ namespace evteto.view.powershell.cmdlets {
 
             if (root.isBag(i)) {
                PropertyBag root_child = root.getBag(i);
-               valCompare = (string)root_child.get("Status");
+               valCompare = root_child.get("Status");
             }
             else {
                valCompare = root.getName(i);

@@ -265,9 +265,9 @@ namespace evteto.view.powershell.cmdlets
             string filterCompare;
             if (respBag.isBag(i)) {
                PropertyBag thisBag = respBag.getBag(i);
-               filterCompare = (string)thisBag.get("Username");
+               filterCompare = thisBag.get("Username");
             } else {
-               filterCompare = (string)respBag.getName(i);
+               filterCompare = respBag.getName(i);
             }
             if (! pipeFilter_Username(filterCompare)){
                continue;
@@ -275,9 +275,9 @@ namespace evteto.view.powershell.cmdlets
 
             if (respBag.isBag(i)) {
                PropertyBag thisBag = respBag.getBag(i);
-               filterCompare = (string)thisBag.get("Pool_id");
+               filterCompare = thisBag.get("Pool_id");
             } else {
-               filterCompare = (string)respBag.getName(i);
+               filterCompare = respBag.getName(i);
             }
             if (! pipeFilter_Pool_id(filterCompare)){
                continue;
@@ -285,9 +285,9 @@ namespace evteto.view.powershell.cmdlets
 
             if (respBag.isBag(i)) {
                PropertyBag thisBag = respBag.getBag(i);
-               filterCompare = (string)thisBag.get("Session_id");
+               filterCompare = thisBag.get("Session_id");
             } else {
-               filterCompare = (string)respBag.getName(i);
+               filterCompare = respBag.getName(i);
             }
             if (! pipeFilter_Session_id(filterCompare)){
                continue;
@@ -295,9 +295,9 @@ namespace evteto.view.powershell.cmdlets
 
             if (respBag.isBag(i)) {
                PropertyBag thisBag = respBag.getBag(i);
-               filterCompare = (string)thisBag.get("Duration");
+               filterCompare = thisBag.get("Duration");
             } else {
-               filterCompare = (string)respBag.getName(i);
+               filterCompare = respBag.getName(i);
             }
             if (! pipeFilter_Duration(filterCompare)){
                continue;
@@ -305,9 +305,9 @@ namespace evteto.view.powershell.cmdlets
 
             if (respBag.isBag(i)) {
                PropertyBag thisBag = respBag.getBag(i);
-               filterCompare = (string)thisBag.get("DnsName");
+               filterCompare = thisBag.get("DnsName");
             } else {
-               filterCompare = (string)respBag.getName(i);
+               filterCompare = respBag.getName(i);
             }
             if (! pipeFilter_DnsName(filterCompare)){
                continue;
@@ -315,9 +315,9 @@ namespace evteto.view.powershell.cmdlets
 
             if (respBag.isBag(i)) {
                PropertyBag thisBag = respBag.getBag(i);
-               filterCompare = (string)thisBag.get("State");
+               filterCompare = thisBag.get("State");
             } else {
-               filterCompare = (string)respBag.getName(i);
+               filterCompare = respBag.getName(i);
             }
             if (! pipeFilter_State(filterCompare)){
                continue;
@@ -325,9 +325,9 @@ namespace evteto.view.powershell.cmdlets
 
             if (respBag.isBag(i)) {
                PropertyBag thisBag = respBag.getBag(i);
-               filterCompare = (string)thisBag.get("Protocol");
+               filterCompare = thisBag.get("Protocol");
             } else {
-               filterCompare = (string)respBag.getName(i);
+               filterCompare = respBag.getName(i);
             }
             if (! pipeFilter_Protocol(filterCompare)){
                continue;
@@ -335,9 +335,9 @@ namespace evteto.view.powershell.cmdlets
 
             if (respBag.isBag(i)) {
                PropertyBag thisBag = respBag.getBag(i);
-               filterCompare = (string)thisBag.get("StartTime");
+               filterCompare = thisBag.get("StartTime");
             } else {
-               filterCompare = (string)respBag.getName(i);
+               filterCompare = respBag.getName(i);
             }
             if (! pipeFilter_StartTime(filterCompare)){
                continue;

@@ -224,7 +224,7 @@ namespace evteto.view.powershell.cmdlets {
          if (setParamPassword) {
             AddToBag(PSBoundParametersBag, "Password", paramPassword);
          }
-         if (paramDescription != null && paramDescription.Length > (Int32)1024) {
+         if (paramDescription != null && paramDescription.Length > 1024) {
             WriteError(new ErrorRecord(new Exception("Parameter 'Description' exceeds the specified maximum length."), "Invalid argument", ErrorCategory.InvalidArgument, this));
             ErrorReported = true;
             return;
@@ -232,7 +232,7 @@ namespace evteto.view.powershell.cmdlets {
          if (setParamDescription) {
             AddToBag(PSBoundParametersBag, "Description", paramDescription);
          }
-         if (paramDisplayName != null && paramDisplayName.Length > (Int32)256) {
+         if (paramDisplayName != null && paramDisplayName.Length > 256) {
             WriteError(new ErrorRecord(new Exception("Parameter 'DisplayName' exceeds the specified maximum length."), "Invalid argument", ErrorCategory.InvalidArgument, this));
             ErrorReported = true;
             return;
