@@ -74,7 +74,7 @@ namespace evteto.view.powershell.cmdlets
 
 			pipeFilterSkipped = false;
 			pipeFilterSkippedMany = false;
-			bool affectedObjs = false;
+			bool outputObject = false;
 			for (int i = 0; i < theConnectionBroker.size (); i++) {
 				string theValue;
 				if (theConnectionBroker.isBag (i)) {
@@ -88,23 +88,23 @@ namespace evteto.view.powershell.cmdlets
 				}
 				PSObject theObj = new PSObject (new ConnectionBroker ());
 
-				bool Okay = true;
+				bool objectPopulated = true;
 				if (theConnectionBroker.isBag (i)) {
 					theObj.Properties.Add (new PSNoteProperty ("broker", theConnectionBroker.getName (i)));
 					PropertyBag obj = theConnectionBroker.getBag (i);
-					Okay = PopulateFromBag (theObj, obj);
+					objectPopulated = PopulateFromBag (theObj, obj);
 				} else {
 					theObj.Properties.Add (new PSNoteProperty (theConnectionBroker.getName (i), theConnectionBroker.get (i)));
 				}
 
-				if (Okay) {
+				if (objectPopulated) {
 					WriteObject(new PSObject(theObj));
 				}
 
-				affectedObjs = true;
+				outputObject = true;
 			}
 
-			if (!affectedObjs) {
+			if (!outputObject) {
 				string errMsg;
 				if (pipeFilterSkippedMany) {
 					errMsg = "No output object matching the parameters";

@@ -271,8 +271,7 @@ public class GetDesktopPhysicalMachine : ViewCmdlet {
       }
       if (! pipeFilter_OS(temp))
          continue;
-        DesktopPhysicalMachine machine = new DesktopPhysicalMachine();
-        PSObject psObj = new PSObject(machine);
+        PSObject psObj = new PSObject(new DesktopPhysicalMachine());
        bool PopulateStatus = true;
       if (Pm.isBag(PmIndex)) {
          psObj.Properties.Add(new PSNoteProperty("pm", Pm.getName(PmIndex)));

@@ -280,7 +280,7 @@ namespace evteto.view.powershell.cmdlets
 
 			pipeFilterSkipped = false;
 			pipeFilterSkippedMany = false;
-			bool affectedObjs = false;
+			bool outputObject = false;
 			for (int i = 0; i < theVMs.size (); i++) {
 				string theValue;
 				if (theVMs.isBag (i)) {
@@ -339,23 +339,23 @@ namespace evteto.view.powershell.cmdlets
 				}
 				PSObject theObj = new PSObject (new DesktopVM ());
 
-				bool Okay = true;
+				bool objectPopulated = true;
 				if (theVMs.isBag (i)) {
 					theObj.Properties.Add (new PSNoteProperty ("vm", theVMs.getName (i)));
 					PropertyBag obj = theVMs.getBag (i);
-					Okay = PopulateFromBag (theObj, obj);
+					objectPopulated = PopulateFromBag (theObj, obj);
 				} else {
 					theObj.Properties.Add (new PSNoteProperty (theVMs.getName (i), theVMs.get (i)));
 				}
 
-				if (Okay) {
+				if (objectPopulated) {
 					WriteObject(new PSObject(theObj));
 				}
 
-				affectedObjs = true;
+				outputObject = true;
 			}
 
-			if (!affectedObjs) {
+			if (!outputObject) {
 				string errMsg;
 				if (pipeFilterSkippedMany) {
 					errMsg = "No output object matching the parameters";

@@ -224,8 +224,8 @@ namespace evteto.view.powershell.cmdlets {
          for (int i1 = 0; i1 < response1.size(); i1++) {
             String val_compare = null;
             if (response1.isBag(i1)) {
-               PropertyBag tempBag11 = response1.getBag(i1);
-               val_compare = tempBag11.get("Pool_id");
+               PropertyBag valuesBag = response1.getBag(i1);
+               val_compare = valuesBag.get("Pool_id");
             } else {
                val_compare = response1.getName(i1);
             }
@@ -233,8 +233,8 @@ namespace evteto.view.powershell.cmdlets {
                continue;
             }
             if (response1.isBag(i1)) {
-               PropertyBag tempBag12 = response1.getBag(i1);
-               val_compare = tempBag12.get("DisplayName");
+               PropertyBag valuesBag = response1.getBag(i1);
+               val_compare = valuesBag.get("DisplayName");
             } else {
                val_compare = response1.getName(i1);
             }
@@ -242,8 +242,8 @@ namespace evteto.view.powershell.cmdlets {
                continue;
             }
             if (response1.isBag(i1)) {
-               PropertyBag tempBag13 = response1.getBag(i1);
-               val_compare = tempBag13.get("Description");
+               PropertyBag valuesBag = response1.getBag(i1);
+               val_compare = valuesBag.get("Description");
             } else {
                val_compare = response1.getName(i1);
             }
@@ -251,8 +251,8 @@ namespace evteto.view.powershell.cmdlets {
                continue;
             }
             if (response1.isBag(i1)) {
-               PropertyBag tempBag14 = response1.getBag(i1);
-               val_compare = tempBag14.get("Enabled");
+               PropertyBag valuesBag = response1.getBag(i1);
+               val_compare = valuesBag.get("Enabled");
             } else {
                val_compare = response1.getName(i1);
             }
@@ -260,8 +260,8 @@ namespace evteto.view.powershell.cmdlets {
                continue;
             }
             if (response1.isBag(i1)) {
-               PropertyBag tempBag15 = response1.getBag(i1);
-               val_compare = tempBag15.get("Protocol");
+               PropertyBag valuesBag = response1.getBag(i1);
+               val_compare = valuesBag.get("Protocol");
             } else {
                val_compare = response1.getName(i1);
             }
@@ -269,8 +269,8 @@ namespace evteto.view.powershell.cmdlets {
                continue;
             }
             if (response1.isBag(i1)) {
-               PropertyBag tempBag16 = response1.getBag(i1);
-               val_compare = tempBag16.get("VcServerName");
+               PropertyBag valuesBag = response1.getBag(i1);
+               val_compare = valuesBag.get("VcServerName");
             } else {
                val_compare = response1.getName(i1);
             }
@@ -278,8 +278,8 @@ namespace evteto.view.powershell.cmdlets {
                continue;
             }
             if (response1.isBag(i1)) {
-               PropertyBag tempBag17 = response1.getBag(i1);
-               val_compare = tempBag17.get("PoolType");
+               PropertyBag valuesBag = response1.getBag(i1);
+               val_compare = valuesBag.get("PoolType");
             } else {
                val_compare = response1.getName(i1);
             }

@@ -62,36 +62,36 @@ public class GetPoolEntitlement : ViewCmdlet {
       return;
     }
     this.BatchErrorsAndWarnings(Response, "PowershellService::GetPoolEntitlement");
-    evteto.view.mfw.PropertyBag obj = Response.getBag("Entitlement");
+    evteto.view.mfw.PropertyBag listBag = Response.getBag("Entitlement");
     pipeFilterSkipped = false;
     pipeFilterSkippedMany = false;
-    bool nval = false;
-    for (int i = 0; i < obj.size(); i++) {
-      string qval = null;
-      if (obj.isBag(i)) {
-        evteto.view.mfw.PropertyBag valbag = obj.getBag(i);
-        qval = valbag.get("Pool_id");
+    bool outputObject = false;
+    for (int i = 0; i < listBag.size(); i++) {
+      string fieldVal = null;
+      if (listBag.isBag(i)) {
+        evteto.view.mfw.PropertyBag valuesBag = listBag.getBag(i);
+        fieldVal = valuesBag.get("Pool_id");
       } else {
-        qval = obj.getName(i);
+        fieldVal = listBag.getName(i);
       }
-      if (!pipeFilter_Pool_id(qval)) {
+      if (!pipeFilter_Pool_id(fieldVal)) {
         continue;
       }
       PSObject outObj = new PSObject(new PoolEntitlement());
-      bool pecking = true;
-      if (obj.isBag(i)) {
-        outObj.Properties.Add(new PSNoteProperty("entitlement", obj.getName(i)));
-        evteto.view.mfw.PropertyBag bag0 = obj.getBag(i);
-        pecking = PopulateFromBag(outObj, bag0);
+      bool objectPopulated = true;
+      if (listBag.isBag(i)) {
+        outObj.Properties.Add(new PSNoteProperty("entitlement", listBag.getName(i)));
+        evteto.view.mfw.PropertyBag valuesBag = listBag.getBag(i);
+        objectPopulated = PopulateFromBag(outObj, valuesBag);
       } else {
-        outObj.Properties.Add(new PSNoteProperty(obj.getName(i), obj.get(i)));
+        outObj.Properties.Add(new PSNoteProperty(listBag.getName(i), listBag.get(i)));
       }
-      if (pecking) {
+      if (objectPopulated) {
         WriteObject(new PSObject(outObj));
       }
-      nval = true;
+      outputObject = true;
     }
-    if (!nval) {
+    if (!outputObject) {
       String errStr;
       if (pipeFilterSkippedMany) {
         errStr = "No output object matching the parameters";

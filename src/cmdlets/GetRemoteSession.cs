@@ -346,17 +346,17 @@ namespace evteto.view.powershell.cmdlets
 
 
             PSObject outObj = new PSObject(new RemoteSession());
-            bool propertyOutFailed = true;
+            bool objectPopulated = true;
             if (respBag.isBag(i)) {
                outObj.Properties.Add(new PSNoteProperty("session",
                                          respBag.getName(i)));
                PropertyBag thisBag = respBag.getBag(i);
-               propertyOutFailed = PopulateFromBag(outObj, thisBag);
+               objectPopulated = PopulateFromBag(outObj, thisBag);
             } else {
                outObj.Properties.Add(new PSNoteProperty(respBag.getName(i),
                                          respBag.get(i)));
             }
-            if (propertyOutFailed) {
+            if (objectPopulated) {
                WriteObject(new PSObject(outObj));
             }
             outputSent = true;

@@ -271,8 +271,7 @@ public class GetTerminalServer : ViewCmdlet {
       }
       if (! pipeFilter_OS(temp))
          continue;
-        TerminalServer server = new TerminalServer();
-        PSObject psObj = new PSObject(server);
+        PSObject psObj = new PSObject(new TerminalServer());
        bool PopulateStatus = true;
       if (Pm.isBag(PmIndex)) {
          psObj.Properties.Add(new PSNoteProperty("pm", Pm.getName(PmIndex)));

@@ -90,24 +90,24 @@ public class GetUser : ViewCmdlet {
       return;
     }
     this.BatchErrorsAndWarnings(Response, "PowershellService::GetUser");
-    evteto.view.mfw.PropertyBag obj = Response.getBag("User");
-    bool nval = false;
-    for (int i = 0; i < obj.size(); i++) {
+    evteto.view.mfw.PropertyBag listBag = Response.getBag("User");
+    bool outputObject = false;
+    for (int i = 0; i < listBag.size(); i++) {
       PSObject outObj = new PSObject(new User());
-      bool pecking = true;
-      if (obj.isBag(i)) {
-        outObj.Properties.Add(new PSNoteProperty("user", obj.getName(i)));
-        evteto.view.mfw.PropertyBag bag0 = obj.getBag(i);
-        pecking = PopulateFromBag(outObj, bag0);
+      bool objectPopulated = true;
+      if (listBag.isBag(i)) {
+        outObj.Properties.Add(new PSNoteProperty("user", listBag.getName(i)));
+        evteto.view.mfw.PropertyBag valuesBag = listBag.getBag(i);
+        objectPopulated = PopulateFromBag(outObj, valuesBag);
       } else {
-        outObj.Properties.Add(new PSNoteProperty(obj.getName(i), obj.get(i)));
+        outObj.Properties.Add(new PSNoteProperty(listBag.getName(i), listBag.get(i)));
       }
-      if (pecking) {
+      if (objectPopulated) {
         WriteObject(new PSObject(outObj));
       }
-      nval = true;
+      outputObject = true;
     }
-    if (!nval) {
+    if (!outputObject) {
       WriteError(new ErrorRecord(new Exception("No output object"), "No object", ErrorCategory.ObjectNotFound, this));
       ErrorReported = true;
     }
