@@ -42,6 +42,8 @@ namespace evteto.view.powershell.tests
         {
             Run("Get-DesktopVM -Name sales-01 | Send-VMReset");
             Assert.Empty(Errors);
+            Assert.Equal("PowershellService::SendVMReset Batch Error.,evteto.view.powershell.cmdlets.SendVMReset",
+                Values("Send-VMReset -Machine_id vm-999 -ErrorVariable e -ErrorAction SilentlyContinue; $e[0]", "FullyQualifiedErrorId"));
         }
 
         [Theory]

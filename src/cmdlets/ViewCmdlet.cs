@@ -23,7 +23,7 @@ namespace evteto.view.powershell.cmdlets
 
                 if (Response.getName (i).Equals ("__NTError")) {
                     WriteError (new ErrorRecord (new Exception (Response.get (i)),
-                                                 "PowershellService::" + serviceOp + " Batch Error.", ErrorCategory.InvalidOperation, this));
+                                                 serviceOp + " Batch Error.", ErrorCategory.InvalidOperation, this));
                 } else if (Response.getName (i).Equals ("__Warn")) {
                     WriteWarning (Response.get (i));
                 }
@@ -89,7 +89,7 @@ namespace evteto.view.powershell.cmdlets
 
             PropertyBag valueBag = new PropertyBag ();
             foreach (PSPropertyInfo prop in value.Properties) {
-                valueBag.add (prop.Name, prop.Value.ToString ());
+                AddToBag (valueBag, prop.Name, prop.Value?.ToString ());
             }
 
             bag.addBag (name, valueBag);
